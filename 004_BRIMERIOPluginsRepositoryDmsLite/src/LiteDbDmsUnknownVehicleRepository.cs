@@ -1,0 +1,50 @@
+using ErrorOr;
+
+using LiteDB;
+
+using BRIMERIO.Application.PluginInterfaces.Repository.Dms;
+using BRIMERIO.Core.Domain;
+using BRIMERIO.Plugins.Repository.LiteDb;
+
+namespace BRIMERIO.Plugins.Repository.Dms.LiteDb;
+
+public class LiteDbDmsUnknownVehicleRepository : LiteDbGenericRepository<VehicleModel>, IDmsVehicleRepository
+{
+    public LiteDbDmsUnknownVehicleRepository(LiteDatabase liteDatabase) : base(liteDatabase, "UnknownVehicle")
+    {
+    }
+
+    public override Task<bool> ExistsAsync(string id)
+    {
+        if (Data.Exists(x => x.Id == id))
+        {
+            return Task.FromResult(true);
+        }
+
+        return Task.FromResult(Data.Exists(x => x.LicensePlate == id || x.Vin == id));
+    }
+
+    public override Task<ErrorOr<VehicleModel>> GetByIdAsync(string id)
+    {
+        var model = Data.FindById(id);
+        if (model != null)
+        {
+            return Task.FromResult<ErrorOr<VehicleModel>>(model);
+        }
+
+        model = Data.FindOne(x => x.LicensePlate == id || x.Vin == id);
+        if (model != null)
+        {
+            return Task.FromResult<ErrorOr<VehicleModel>>(model);
+        }
+
+        return Task.FromResult<ErrorOr<VehicleModel>>(
+            Error.NotFound($"General.NotFound", $"{nameof(VehicleModel)} with id {id} not found"));
+    }
+
+    public Task<IEnumerable<VehicleModel>> GetByOwnerAsync(string ownerId)
+    {
+        var vehicles = Data.Find(x => x.OwnerId == ownerId);
+        return Task.FromResult(vehicles);
+    }
+}

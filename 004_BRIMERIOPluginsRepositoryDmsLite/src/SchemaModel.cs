@@ -1,0 +1,13 @@
+using System;
+
+namespace BRIMERIO.Plugins.Repository.Dms.LiteDb
+{
+    internal class SchemaModel
+    {
+        public int Id { get; set; } = 1;
+        public int Version { get; set; } = 0;
+        public DateTime LastRebuild { get; set; } = DateTime.Now;
+        public DateTime LastMigration { get; set; } = DateTime.MinValue;
+        public DateTime Created { get; set; } = DateTime.Now;
+    }
+}

@@ -1,0 +1,13 @@
+namespace BRIMERIO.PublicModels.Enums
+{
+    /// <summary>
+    /// Implicit numbering starts at zero; inserting a member shifts every later stored value.
+    /// </summary>
+    public enum BrakeControl
+    {
+        Undefined,
+        Electrical,
+        Foot,
+        Hand
+    }
+}

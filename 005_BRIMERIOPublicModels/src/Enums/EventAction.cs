@@ -1,0 +1,25 @@
+namespace BRIMERIO.PublicModels.Enums
+{
+    /// <summary>
+    /// Numbering differs from CloudAction; equal names do not share values, so convert by name.
+    /// </summary>
+    public enum EventAction
+    {
+        UpdateOwner,
+        UpdateOrder,
+        FinishOrder,
+        ResetOrder,
+        UpdateVehicle,
+        ReceiveResult,
+        CreateTask,
+        UpdateTask,
+        DeleteTask,
+        CreateVehicle,
+        DeleteVehicle,
+        CreateOwner,
+        DeleteOwner,
+        M2MDataReceived,
+        CaptureRegistration,
+        DeleteRegistration
+    }
+}

@@ -1,0 +1,12 @@
+namespace BRIMERIO.PublicModels.Enums
+{
+    /// <summary>
+    /// Unknown is zero and the default.
+    /// </summary>
+    public enum ResultType
+    {
+        Unknown,
+        Cyletor,
+        Pdf
+    }
+}

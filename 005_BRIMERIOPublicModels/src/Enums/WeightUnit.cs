@@ -1,0 +1,13 @@
+namespace BRIMERIO.PublicModels.Enums
+{
+    /// <summary>
+    /// Undefined is zero and the default.
+    /// </summary>
+    public enum WeightUnit
+    {
+        Undefined,
+        Kilogram,
+        Newton,
+        Ton
+    }
+}

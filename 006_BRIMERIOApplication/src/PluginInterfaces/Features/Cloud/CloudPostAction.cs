@@ -1,0 +1,13 @@
+namespace BRIMERIO.Application.PluginInterfaces.Features.Cloud;
+
+using Domain;
+
+/// <summary>
+/// Record equality compares all four values; CloudRequest uses its own Equals.
+/// </summary>
+public record CloudPostAction(
+    BRIMERIO.PublicModels.Cloud.Request.CloudBaseRequest CloudRequest,
+    string Endpoint,
+    string OrderNumber,
+    string FileName
+    );

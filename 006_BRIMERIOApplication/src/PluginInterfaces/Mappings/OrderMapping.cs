@@ -1,0 +1,54 @@
+using BRIMERIO.Core.Domain;
+using BRIMERIO.PublicModels.Cloud.Request;
+using BRIMERIO.PublicModels.Cloud.Response;
+using BRIMERIO.PublicModels.Request;
+using BRIMERIO.PublicModels.Response;
+
+namespace BRIMERIO.Application.PluginInterfaces.Mappings
+{
+    public static class OrderMapping
+    {
+        public static OrderModel CreateFromRequest(this OrderRequest request)
+        {
+            return new OrderModel
+            {
+                LastModified = DateTime.Now,
+                Id = request.OrderNumber ?? string.Empty,
+                VehicleId = request.VehicleId ?? string.Empty,
+            };
+        }
+        public static CloudOrderRequest ToCloudRequest(this OrderModel model)
+        {
+            return new CloudOrderRequest
+            {
+                LastModified = model.LastModified,
+                Id = model.Id,
+                VehicleId = model.VehicleId,
+            };
+        }
+
+        public static OrderResponse ToResponse(this OrderModel model)
+        {
+            return new OrderResponse
+            {
+                LastModified = model.LastModified,
+                OrderNumber = model.Id,
+                VehicleId = model.VehicleId,
+                Tasks = model.Positions.Values.Select(x => x.ToResponse())
+            };
+        }
+
+        /// <summary>
+        /// Positions are not carried over, so the resulting model starts with none from the cloud.
+        /// </summary>
+        public static OrderModel FromCloudResponse(this CloudOrderResponse response)
+        {
+            return new OrderModel
+            {
+                LastModified = response.LastModified,
+                Id = response.Id,
+                VehicleId = response.VehicleId
+            };
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace BRIMERIO.Platform.Synology.Internal
+{
+    internal partial class Code
+    {
+    }
+}
