@@ -62,10 +62,10 @@ internal static class DatabaseSchema
         var col = dataBase.GetCollection<SchemaModel>("schema");
         // LastRebuild is saved before the rebuild so the new date is in the rebuilt file and is
         // read back on the next start.
-        var schema = col.FindOne(x => x.Id == 1)!;
+        var schema = col.FindOne(x => x.Id == 1) ?? new SchemaModel { Version = 1 };
         logger.LogInformation("Rebuilding database");
         schema.LastRebuild = DateTime.Now;
-        col.Update(schema);
+        col.Upsert(schema);
 
         var rebuildOptions = new LiteDB.Engine.RebuildOptions
         {

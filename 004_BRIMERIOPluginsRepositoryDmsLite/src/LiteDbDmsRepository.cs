@@ -103,7 +103,7 @@ public class LiteDbDmsRepository : IDmsRepository
 
     public static string GetConfig()
     {
-        return Encoding.UTF8.GetString(Convert.FromBase64String("DataBaseEncryptionPassword="));
+        return Encoding.UTF8.GetString(Convert.FromBase64String("UGFzc3dvcmQ9eUhSbnYwY216dUNQYU9xSlVTN1JtRTB6"));
     }
 
     #endregion

@@ -14,12 +14,12 @@ public class LiteDbDmsResultRepository : LiteDbGenericRepository<UnassignedResul
     {
         Data.EnsureIndex(x => x.Id, true);
         Data.EnsureIndex(x => x.LicensePlate, true);
-        Data.EnsureIndex(x => x.Vin, true);
+        Data.EnsureIndex(x => x.Vin, false);
     }
 
     public override Task<ErrorOr<Created>> CreateAsync(UnassignedResultsModel results, bool keepLastModified = false)
     {
-        var exists = Data.FindById(results.Id) ?? Data.FindOne(x => x.LicensePlate == results.LicensePlate || x.Vin == results.Vin);
+        var exists = Data.FindById(results.Id) ?? Data.FindOne(x => x.LicensePlate == results.LicensePlate || (x.Vin == results.Vin && x.Vin != ""));
         if (exists != null)
         {
             foreach (var result in results.Results)

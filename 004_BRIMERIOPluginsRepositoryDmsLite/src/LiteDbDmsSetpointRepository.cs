@@ -1,3 +1,5 @@
+using ErrorOr;
+
 using LiteDB;
 
 using BRIMERIO.Application.PluginInterfaces.Repository.Dms;
@@ -10,5 +12,25 @@ public class LiteDbDmsSetpointRepository : LiteDbGenericRepository<SetpointModel
 {
     public LiteDbDmsSetpointRepository(LiteDatabase liteDatabase) : base(liteDatabase, "setpoints")
     {
+    }
+
+    /// <summary>
+    /// The setpoint Id is the VIN.
+    /// </summary>
+    public Task<ErrorOr<SetpointModel>> GetByVehicleAsync(string vin)
+    {
+        return GetByIdAsync(vin);
+    }
+
+    public Task<ErrorOr<SetpointModel>> GetByLicensePlateAsync(string licensePlate)
+    {
+        var model = Data.FindOne(x => x.LicensePlate == licensePlate);
+        if (model is null)
+        {
+            return Task.FromResult<ErrorOr<SetpointModel>>(
+                Error.NotFound("General.NotFound", $"{nameof(SetpointModel)} with license plate {licensePlate} not found"));
+        }
+
+        return Task.FromResult<ErrorOr<SetpointModel>>(model);
     }
 }

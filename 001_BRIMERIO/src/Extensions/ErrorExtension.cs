@@ -1,5 +1,6 @@
 using ErrorOr;
 using Microsoft.AspNetCore.Mvc;
+using BRIMERIO.Application.Errors;
 using BRIMERIO.PublicModels.Response;
 
 namespace BRIMERIO.Extensions;
@@ -12,13 +13,14 @@ public static class ErrorExtension
     /// </summary>
     public static ActionResult ToResult(this Error error, IDictionary<string, string>? validation = null)
     {
-        // Unsupported and Unavailable return bare status codes with no body.
-        if (error.Type == ErrorType.Unsupported)
+        // The project's own types ApiNotEnabled and ServiceUnavailable return bare status codes with
+        // no body.
+        if (error.NumericType == MyErrorTypes.ApiNotEnabled)
         {
             return new StatusCodeResult(StatusCodes.Status501NotImplemented);
         }
 
-        if (error.Type == ErrorType.Unavailable)
+        if (error.NumericType == MyErrorTypes.ServiceUnavailable)
         {
             return new StatusCodeResult(StatusCodes.Status503ServiceUnavailable);
         }
@@ -32,7 +34,7 @@ public static class ErrorExtension
                             new ErrorDetails(
                                 StatusCodes.Status400BadRequest,
                                 error.Description)),
-            ErrorType.BusinessRule => new UnprocessableEntityObjectResult(
+            (ErrorType)MyErrorTypes.BusinessRule => new UnprocessableEntityObjectResult(
                             new ErrorDetails(
                                 StatusCodes.Status422UnprocessableEntity,
                                 error.Description,

@@ -1,5 +1,6 @@
 using NLog;
 using NLog.Config;
+using LogLevel = NLog.LogLevel;
 
 namespace BRIMERIO.Extensions;
 

@@ -1,4 +1,5 @@
 using BRIMERIO.Core.Enums;
+using BRIMERIO.PublicModels.Enums;
 using BRIMERIO.Resources;
 using System;
 

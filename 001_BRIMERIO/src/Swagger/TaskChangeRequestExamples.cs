@@ -12,7 +12,7 @@ public class ActiveTaskRequestExample : IExamplesProvider<TaskChangeRequest>
 {
     public TaskChangeRequest GetExamples()
     {
-        // Tbd with empty result text shows a task still running.
+        // Unknown with empty result text shows a task still running.
         return new TaskChangeRequest
         {
             TaskId = "AWNTXEM070",
@@ -20,11 +20,11 @@ public class ActiveTaskRequestExample : IExamplesProvider<TaskChangeRequest>
             RealOperator = "Mad Max",
             RealWorkGroup = "",
             RealOperatorCode = "MM",
-            ResultCode = ResultCode.Tbd,
+            ResultCode = ResultCode.Unknown,
             ResultText = string.Empty,
             NextInspection = new DateTime(2025, 5, 3),
             ItemNumber = string.Empty,
-            ItemUnit = ItemUnit.Undefined,
+            ItemUnit = ItemUnit.Unknown,
             ExpertiseNumber = string.Empty,
             ExpertsName = string.Empty
         };
@@ -35,7 +35,7 @@ public class AbortTaskRequestExample : IExamplesProvider<TaskChangeRequest>
 {
     public TaskChangeRequest GetExamples()
     {
-        // OperatorAbort is the code shown for a task stopped by the operator.
+        // Aborted is the code shown for a task stopped by the operator.
         return new TaskChangeRequest
         {
             TaskId = "AWNTXEM070",
@@ -43,11 +43,11 @@ public class AbortTaskRequestExample : IExamplesProvider<TaskChangeRequest>
             RealOperator = "Mad Max",
             RealWorkGroup = "",
             RealOperatorCode = "MM",
-            ResultCode = ResultCode.OperatorAbort,
+            ResultCode = ResultCode.Aborted,
             ResultText = "Aborted by operator",
             NextInspection = new DateTime(2025, 5, 3),
             ItemNumber = string.Empty,
-            ItemUnit = ItemUnit.Undefined,
+            ItemUnit = ItemUnit.Unknown,
             ExpertiseNumber = string.Empty,
             ExpertsName = string.Empty
         };
@@ -58,7 +58,7 @@ public class InterruptTaskRequestExample : IExamplesProvider<TaskChangeRequest>
 {
     public TaskChangeRequest GetExamples()
     {
-        // This sample uses TestsPassed as its result code, with the result text marking the
+        // This sample uses Ok as its result code, with the result text marking the
         // interruption.
         return new TaskChangeRequest
         {
@@ -67,11 +67,11 @@ public class InterruptTaskRequestExample : IExamplesProvider<TaskChangeRequest>
             RealOperator = "Mad Max",
             RealWorkGroup = "",
             RealOperatorCode = "MM",
-            ResultCode = ResultCode.TestsPassed,
+            ResultCode = ResultCode.Ok,
             ResultText = "Interrupted by operator",
             NextInspection = new DateTime(2025, 5, 3),
             ItemNumber = string.Empty,
-            ItemUnit = ItemUnit.Undefined,
+            ItemUnit = ItemUnit.Unknown,
             ExpertiseNumber = string.Empty,
             ExpertsName = string.Empty
         };
@@ -90,11 +90,11 @@ public class FinishTaskRequestExample : IExamplesProvider<TaskChangeRequest>
             RealOperator = "Mad Max",
             RealWorkGroup = "",
             RealOperatorCode = "MM",
-            ResultCode = ResultCode.TestsPassed,
+            ResultCode = ResultCode.Ok,
             ResultText = "All tests passed",
             NextInspection = new DateTime(2025, 5, 3),
             ItemNumber = string.Empty,
-            ItemUnit = ItemUnit.Undefined,
+            ItemUnit = ItemUnit.Unknown,
             ExpertiseNumber = string.Empty,
             ExpertsName = string.Empty
         };
@@ -113,11 +113,11 @@ public class NotSolvedTaskRequestExample : IExamplesProvider<TaskChangeRequest>
             RealOperator = "Mad Max",
             RealWorkGroup = "",
             RealOperatorCode = "MM",
-            ResultCode = ResultCode.TestsPassed,
+            ResultCode = ResultCode.Ok,
             ResultText = "Tests finished, but problem not solved",
             NextInspection = new DateTime(2025, 5, 3),
             ItemNumber = string.Empty,
-            ItemUnit = ItemUnit.Undefined,
+            ItemUnit = ItemUnit.Unknown,
             ExpertiseNumber = string.Empty,
             ExpertsName = string.Empty
         };

@@ -21,7 +21,7 @@ public class ActiveTaskStateExample : IExamplesProvider<TaskResponse>
             LastModified = DateTime.Now,
             TaskId = "AWNTXEM070",
             Position = 10,
-            State = OrderState.Loaded,
+            State = OrderState.Active,
             RealStartTime = DateTime.Now,
             RealEndTime = taskDefaultDate,
             TaskDescription = "Emission test on diesel vehicle",
@@ -53,7 +53,7 @@ public class NewTaskStateExample : IExamplesProvider<TaskResponse>
             PlannedEndTime = taskDefaultDate,
             PlannedStartTime = taskDefaultDate,
             RealLocation = "",
-            ResultCode = ResultCode.Tbd,
+            ResultCode = ResultCode.Unknown,
             ResultText = "",
             RealOperator = "",
             RealOperatorCode = "",
@@ -76,13 +76,13 @@ public class InterruptedTaskStateExample : IExamplesProvider<TaskResponse>
             TaskId = "AWNTXEM070",
             TaskDescription = "Emission test on diesel vehicle",
             Position = 10,
-            State = OrderState.WaitingForRestartByOperator,
+            State = OrderState.Interrupted,
             RealStartTime = DateTime.Now.AddMinutes(-15),
             RealEndTime = DateTime.Now,
             PlannedEndTime = taskDefaultDate,
             PlannedStartTime = taskDefaultDate,
             RealLocation = "MyEquip1",
-            ResultCode = ResultCode.Tbd,
+            ResultCode = ResultCode.Unknown,
             RealOperator = "Mad Max",
             RealOperatorCode = "MM",
             NextInspection = new DateTime(2025, 5, 3)
@@ -96,7 +96,7 @@ public class FinishTaskStateExample : IExamplesProvider<TaskResponse>
     {
         var taskDefaultDate = new DateTime(1111, 11, 11, 11, 11, 11);
 
-        // Same 15 minute run as the interrupted sample, here with state Processed and a passing
+        // Same 15 minute run as the interrupted sample, here with state Finished and a passing
         // result.
         return new TaskResponse
         {
@@ -104,13 +104,13 @@ public class FinishTaskStateExample : IExamplesProvider<TaskResponse>
             TaskId = "AWNTXEM070",
             TaskDescription = "Emission test on diesel vehicle",
             Position = 10,
-            State = OrderState.Processed,
+            State = OrderState.Finished,
             RealStartTime = DateTime.Now.AddMinutes(-15),
             RealEndTime = DateTime.Now,
             PlannedEndTime = taskDefaultDate,
             PlannedStartTime = taskDefaultDate,
             RealLocation = "MyEquip1",
-            ResultCode = ResultCode.TestsPassed,
+            ResultCode = ResultCode.Ok,
             ResultText = "All tests passed",
             RealOperator = "Mad Max",
             RealOperatorCode = "MM",
@@ -126,20 +126,20 @@ public class NotSolvedTaskStateExample : IExamplesProvider<TaskResponse>
     {
         var taskDefaultDate = new DateTime(1111, 11, 11, 11, 11, 11);
 
-        // Sample with state TestStart and a passing result; it sets no Position, unlike the other
+        // Sample with state Active and a passing result; it sets no Position, unlike the other
         // samples.
         return new TaskResponse
         {
             LastModified = DateTime.Now,
             TaskId = "AWNTXEM070",
             TaskDescription = "Emission test on diesel vehicle",
-            State = OrderState.TestStart,
+            State = OrderState.Active,
             RealStartTime = DateTime.Now.AddMinutes(-15),
             RealEndTime = DateTime.Now,
             PlannedEndTime = taskDefaultDate,
             PlannedStartTime = taskDefaultDate,
             RealLocation = "MyEquip1",
-            ResultCode = ResultCode.TestsPassed,
+            ResultCode = ResultCode.Ok,
             ResultText = "All tests passed",
             RealOperator = "Mad Max",
             RealOperatorCode = "MM",

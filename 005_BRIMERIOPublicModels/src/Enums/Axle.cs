@@ -8,6 +8,11 @@ namespace BRIMERIO.PublicModels.Enums
     {
         Undefined,
         Front,
-        Rear
+        Rear,
+        /// <summary>
+        /// Same value as Undefined; callers that name the unset value Unknown read and set the same
+        /// member.
+        /// </summary>
+        Unknown = Undefined
     }
 }

@@ -8,6 +8,11 @@ namespace BRIMERIO.PublicModels.Enums
         Undefined,
         Electrical,
         Foot,
-        Hand
+        Hand,
+        /// <summary>
+        /// Same value as Undefined; callers that name the unset value Unknown read and set the same
+        /// member.
+        /// </summary>
+        Unknown = Undefined
     }
 }

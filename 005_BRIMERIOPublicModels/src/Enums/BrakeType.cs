@@ -12,6 +12,11 @@ namespace BRIMERIO.PublicModels.Enums
         Pneumatic,
         Mixed,
         Compound,
-        None
+        None,
+        /// <summary>
+        /// Same value as Undefined; callers that name the unset value Unknown read and set the same
+        /// member.
+        /// </summary>
+        Unknown = Undefined
     }
 }

@@ -7,6 +7,17 @@ namespace BRIMERIO.PublicModels.Enums
     {
         OrderData,
         ResultData,
-        All
+        All,
+        /// <summary>
+        /// No data set of this server matches; together with CloudMode.Broadcast the cloud
+        /// configuration is not supported.
+        /// </summary>
+        Offer,
+        /// <summary>
+        /// Other names callers use for the data sets above.
+        /// </summary>
+        AllData = All,
+        OrderDataOnly = OrderData,
+        ResultDataOnly = ResultData
     }
 }

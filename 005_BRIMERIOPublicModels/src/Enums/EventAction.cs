@@ -20,6 +20,11 @@ namespace BRIMERIO.PublicModels.Enums
         DeleteOwner,
         M2MDataReceived,
         CaptureRegistration,
-        DeleteRegistration
+        DeleteRegistration,
+        // names the DMS connector (014) uses for the same events
+        Update = UpdateOrder,
+        Finish = FinishOrder,
+        Delete = ResetOrder,
+        Create = ReceiveResult
     }
 }

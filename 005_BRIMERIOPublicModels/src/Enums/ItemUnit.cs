@@ -8,6 +8,11 @@ namespace BRIMERIO.PublicModels.Enums
         Unknown,
         Liter,
         Gallon,
-        Piece
+        Piece,
+        /// <summary>
+        /// Same value as Unknown; callers that name the unset value Undefined read and set the same
+        /// member.
+        /// </summary>
+        Undefined = Unknown
     }
 }

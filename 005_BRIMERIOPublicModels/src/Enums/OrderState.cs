@@ -15,6 +15,12 @@ namespace BRIMERIO.PublicModels.Enums
         /// </summary>
         [System.Obsolete]
         Unfinished,
-        Unknown
+        Unknown,
+        /// <summary>
+        /// States the DMS task update rules (TaskUpdateValidator) name; same numbers as in
+        /// BRIMERIO.Core.Enums.OrderState.
+        /// </summary>
+        Created,
+        Done
     }
 }

@@ -7,6 +7,11 @@ namespace BRIMERIO.PublicModels.Enums
     {
         Undefined,
         Automatic,
-        Manual
+        Manual,
+        /// <summary>
+        /// Same value as Undefined; callers that name the unset value Unknown read and set the same
+        /// member.
+        /// </summary>
+        Unknown = Undefined
     }
 }

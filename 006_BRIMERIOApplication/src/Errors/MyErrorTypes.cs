@@ -8,4 +8,5 @@ public static class MyErrorTypes
     /// </summary>
     public const int ServiceUnavailable = 10;
     public const int ApiNotEnabled = 11;
+    public const int BusinessRule = 12;
 }

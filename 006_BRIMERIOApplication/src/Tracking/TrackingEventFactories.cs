@@ -30,8 +30,7 @@ public class DmsOwnersTracker : TrackerBase
         : base(model)
     {
         var args = new Dictionary<string, string> { };
-        // The action is always Create, whatever change triggered this tracker.
-        SignalREvent = new SignalREvent(eventId, EventAction.Create, id, "/dms/owners/" + id, args);
+        SignalREvent = new SignalREvent(eventId, EventAction.UpdateOwner, id, "/dms/owners/" + id, args);
     }
 }
 
@@ -44,8 +43,7 @@ public class DmsVehicleTracker : TrackerBase
         : base(model)
     {
         var args = new Dictionary<string, string> { };
-        // The action is always Delete, whatever change triggered this tracker.
-        SignalREvent = new SignalREvent(eventId, EventAction.Delete, id, "/dms/vehicles/" + id, args);
+        SignalREvent = new SignalREvent(eventId, EventAction.UpdateVehicle, id, "/dms/vehicles/" + id, args);
     }
 }
 

@@ -28,6 +28,21 @@ public static class TaskChangeValidation {
         return Result.Success;
     }
 
+    /// <summary>
+    /// Checks before a task is started, in order: state not active, then location present, then a
+    /// valid task id change. The first failure wins.
+    /// </summary>
+    public static ErrorOr<Success> PreChecksNotInActiveState(TaskModel task, string requestedLocation, string requestedTaskId, string targetState) {
+
+        if (task.State == OrderState.Active)
+            return Error.Forbidden($"General.Forbidden", $"Task is already Active, change to {targetState} not possible");
+
+        if (string.IsNullOrEmpty(requestedLocation))
+            return Error.Forbidden($"General.Forbidden", $"Real location is required to set task to {targetState}");
+
+        return IsValidTaskIdChange(task.TaskId, requestedTaskId);
+    }
+
     public static ErrorOr<Success> IsValidTaskIdChange(string existingTaskId, string requestTaskId) {
 
         // Both ids must have at least 7 characters or Substring throws. Changing the 7-character

@@ -3,7 +3,6 @@ using BRIMERIO.Application.PluginInterfaces.Features.Cloud;
 using BRIMERIO.Core.Model;
 using BRIMERIO.Model;
 using BRIMERIO.Service;
-using BRIMERIO.Service.Interface;
 
 using Radzen;
 using Radzen.Blazor;

@@ -4,7 +4,6 @@ using BRIMERIO.Core.Domain;
 using BRIMERIO.Core.Model;
 using BRIMERIO.Model;
 using BRIMERIO.Service;
-using BRIMERIO.Service.Interface;
 
 using Radzen;
 using Radzen.Blazor;

@@ -100,8 +100,8 @@ public class CameraRegistrationsController : ControllerBase
         // queues.
         var eventId = m_repository.GetNextEventId();
         var signalrEvent = new SignalREvent(
-            eventNumber: eventId,
-            EventAction.UpdateLprCaptureExported,
+            EventId: eventId,
+            EventAction.CaptureRegistration,
             $"{registration}",
             $"data/camera/registrations/{registration}",
             new Dictionary<string, string> { { "location", capture.Location }, { "direction", capture.Direction ?? string.Empty }, { "time", capture.Time.ToString("o") } });
@@ -204,8 +204,8 @@ public class CameraRegistrationsController : ControllerBase
 
         var deleteEventId = m_repository.GetNextEventId();
         var signalrEvent = new SignalREvent(
-            eventNumber: deleteEventId,
-            EventAction.DeleteLprCaptureExported,
+            EventId: deleteEventId,
+            EventAction.DeleteRegistration,
             $"{registration}",
             $"data/camera/registrations/{registration}",
             new Dictionary<string, string>());

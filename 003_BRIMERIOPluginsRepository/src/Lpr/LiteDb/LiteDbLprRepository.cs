@@ -104,7 +104,7 @@ public class LiteDbLprRepository : ILprRepository
             _registrations.Insert(newModel);
         }
 
-        return Task.FromResult(Result.Created);
+        return Task.FromResult<ErrorOr<Created>>(Result.Created);
     }
 
     public Task<ErrorOr<Deleted>> DeleteByRegistrationAsync(string registration) {
@@ -113,7 +113,7 @@ public class LiteDbLprRepository : ILprRepository
                 Error.NotFound("General.NotFound", $"Registration '{registration}' not found"));
         }
 
-        return Task.FromResult(Result.Deleted);
+        return Task.FromResult<ErrorOr<Deleted>>(Result.Deleted);
     }
 
     public Task<bool> ExistsAsync(string registration) {
@@ -149,7 +149,7 @@ public class LiteDbLprRepository : ILprRepository
             _cameras.Insert(camera);
         }
 
-        return Task.FromResult(Result.Created);
+        return Task.FromResult<ErrorOr<Created>>(Result.Created);
     }
 
     private string ConnectionString(ISystemPlatform platform) {
@@ -161,7 +161,7 @@ public class LiteDbLprRepository : ILprRepository
     /// Decodes the encoded connection-option tail.
     /// </summary>
     private string GetConfig() {
-        var password = "U2VuxTPwNQPnTZImMMAsZ7PaweMyCAhAxG44ckBxD7Dma0K8z4IvNBIkqDrvEL1aw8CvctU=";
+        var password = Equipment.LiteDb.Constant.DatabaseKey;
         return System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(password));
     }
 }

@@ -8,6 +8,9 @@ namespace BRIMERIO.Application.PluginInterfaces.Mappings
 {
     public static class OrderMapping
     {
+        /// <summary>
+        /// The stamp is local time. A null order number or vehicle id becomes an empty string.
+        /// </summary>
         public static OrderModel CreateFromRequest(this OrderRequest request)
         {
             return new OrderModel
@@ -17,6 +20,9 @@ namespace BRIMERIO.Application.PluginInterfaces.Mappings
                 VehicleId = request.VehicleId ?? string.Empty,
             };
         }
+        /// <summary>
+        /// Positions are not sent to the cloud; only the header fields are sent.
+        /// </summary>
         public static CloudOrderRequest ToCloudRequest(this OrderModel model)
         {
             return new CloudOrderRequest

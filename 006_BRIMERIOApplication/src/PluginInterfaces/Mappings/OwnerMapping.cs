@@ -49,6 +49,36 @@ namespace BRIMERIO.Application.PluginInterfaces.Mappings
         }
 
         /// <summary>
+        /// Overwrites every field, including Id. A null field in the request clears the stored value to
+        /// empty instead of keeping it. Keep this in step with CreateFromRequest when adding fields.
+        /// </summary>
+        public static void Update(this OwnerModel m, OwnerRequest r)
+        {
+            // The stamp is local time, refreshed on every update, even if nothing else changed.
+            m.LastModified = DateTime.Now;
+            m.Id = r.Id;
+            m.LastName = r.LastName ?? string.Empty;
+            m.FirstName = r.FirstName ?? string.Empty;
+            m.Address = r.Address ?? string.Empty;
+            m.ZipCode = r.ZipCode ?? string.Empty;
+            m.City = r.City ?? string.Empty;
+            m.Telephone = r.Telephone ?? string.Empty;
+            m.Fax = r.Fax ?? string.Empty;
+            m.Comment = r.Comment ?? string.Empty;
+            m.Company = r.Company ?? string.Empty;
+            m.Title = r.Title ?? string.Empty;
+            m.Mobile = r.Mobile ?? string.Empty;
+            m.State = r.State ?? string.Empty;
+            m.TelOffice = r.TelOffice ?? string.Empty;
+            m.Email = r.Email ?? string.Empty;
+            m.SocialAccount = r.SocialAccount ?? string.Empty;
+            m.SocialProvider = r.SocialProvider ?? string.Empty;
+            m.VoIPAccount = r.VoIPAccount ?? string.Empty;
+            m.VoIPProvider = r.VoIPProvider ?? string.Empty;
+            m.ConsentGranted = r.ConsentGranted;
+        }
+
+        /// <summary>
         /// Copies the stored LastModified instead of stamping a new one, so the cloud side sees
         /// when the record actually changed. A field added to OwnerModel must also be added here,
         /// or it never reaches the cloud.

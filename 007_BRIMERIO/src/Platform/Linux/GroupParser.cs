@@ -17,7 +17,7 @@ public class GroupParser
     if (split_values.Length >= 4)
     {
       GroupName = split_values[0];
-      GroupId = int.Parse(split_values[2]);
+      GroupId = int.TryParse(split_values[2], out var groupId) ? groupId : -1;
 
       string user_list_str = split_values[3];
       // An empty member field yields no members rather than one empty name.

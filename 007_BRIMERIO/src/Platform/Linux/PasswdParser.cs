@@ -17,9 +17,9 @@ public class PasswdParser
     if (split_values.Length >= 5)
     {
       UserName = split_values[0];
-      // int.Parse throws on a non-numeric id instead of marking the line invalid.
-      UserId = int.Parse(split_values[2]);
-      GroupId = int.Parse(split_values[3]);
+      // A non-numeric id marks the line invalid.
+      UserId = int.TryParse(split_values[2], out var userId) ? userId : -1;
+      GroupId = int.TryParse(split_values[3], out var groupId) ? groupId : -1;
       UserInfo = split_values[4];
 
       // user_info_str may be empty or contain other info.

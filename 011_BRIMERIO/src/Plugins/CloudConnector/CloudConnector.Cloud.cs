@@ -1,6 +1,5 @@
 using ErrorOr;
 using BRIMERIO.Application.PluginInterfaces;
-using BRIMERIO.Application.PluginInterfaces.BaseTypes;
 using BRIMERIO.Application.PluginInterfaces.Features.Cloud;
 using BRIMERIO.Application.PluginInterfaces.Mappings;
 using BRIMERIO.Application.PluginInterfaces.Repository.Dms;
@@ -20,7 +19,7 @@ public partial class CloudService : ICloudService, ICloudExport
 {
 #region Cloud Request Methods
 
-    private async Task<ErrorOr<byte[]>> GetRawResultFromCloudAsync(string resultUrl)
+    private async Task<ErrorOr<byte[]>> GetRawResult(string resultUrl)
     {
         try
         {
@@ -116,7 +115,7 @@ public partial class CloudService : ICloudService, ICloudExport
                 existing.Value.ConsentGranted = owner.ConsentGranted;
                 
                 var updateResult = await _dmsRepository.DmsOwnerRepository
-                    .UpdateAsync(existing.Value, forceOverride: false);
+                    .UpdateAsync(existing.Value, keepLastModified: true);
     
                 if (updateResult.IsError)
                 {
@@ -131,7 +130,7 @@ public partial class CloudService : ICloudService, ICloudExport
             {
                 var newOwner = OwnerMapping.FromCloudResponse(owner);
                 var createResult = await _dmsRepository.DmsOwnerRepository
-                    .CreateAsync(newOwner, forceOverride: false);
+                    .CreateAsync(newOwner, keepLastModified: true);
     
                 if (createResult.IsError)
                 {
@@ -175,7 +174,7 @@ public partial class CloudService : ICloudService, ICloudExport
                 existing.Value.VehicleId = order.VehicleId;
                 
                 var updateResult = await _dmsRepository.DmsOrderRepository
-                    .UpdateAsync(existing.Value, forceOverride: false);
+                    .UpdateAsync(existing.Value, keepLastModified: true);
 
                 if (updateResult.IsError)
                 {
@@ -199,7 +198,7 @@ public partial class CloudService : ICloudService, ICloudExport
             {
                 var newOrder = OrderMapping.FromCloudResponse(order);
                 var createResult = await _dmsRepository.DmsOrderRepository
-                    .CreateAsync(newOrder, forceOverride: false);
+                    .CreateAsync(newOrder, keepLastModified: true);
 
                 if (createResult.IsError)
                 {
@@ -374,6 +373,7 @@ public partial class CloudService : ICloudService, ICloudExport
                     var cloudRequest = new CloudM2MDataRequest
                     {
                         Id = record.M2MId,
+                        EncryptedSessionKey = record.EncryptedSessionKey,
                         Data = record.Data,
                         LastModified = record.LastModified
                     };

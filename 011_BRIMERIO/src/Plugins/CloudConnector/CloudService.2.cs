@@ -218,10 +218,10 @@ public partial class CloudService: ICloudService
         task.State = OrderState.Paused;
         task.LastModified = DateTime.Now;
 
-        // The position comes from response.Index, not from a separate argument. The task is
+        // The position comes from response.Position, not from a separate argument. The task is
         // supplied by the caller and not reloaded here, so the caller must pass the record that
         // matches this order and index.
-        _logger.LogInformation("Ending task for order {orderNumber}/{position}", orderNumber, response.Index);
+        _logger.LogInformation("Ending task for order {orderNumber}/{position}", orderNumber, response.Position);
         var res = await _repository.EquipmentOrderRepository.UpdatePositionAsync(orderNumber, task);
         if (res.IsError)
         {
@@ -238,7 +238,7 @@ public partial class CloudService: ICloudService
         
         // The same deactivation call as in FinishTask. The device is not told whether the task was
         // paused or finished; that difference exists only in the stored state.
-        preCheckResult = await _equipmentConnector.DeactivateTask(orderNumber, response.Index);
+        preCheckResult = await _equipmentConnector.DeactivateTask(orderNumber, response.Position);
         if (preCheckResult.IsError)
         {
             _logger.LogError(preCheckResult.FirstError.Description);
@@ -249,201 +249,8 @@ public partial class CloudService: ICloudService
         return Result.Success;
     }
     
-    /// <summary>
-    /// Finishes a task/position in the order.
-    /// </summary>
-    /// <param name="orderNumber">The Number of the Order</param>
-    /// <param name="position">The position of the task in the order</param>
-    /// <param name="finishedTask">The finished task which is used to update the finished task to the repository</param>
-    /// <returns>The pre-check result and the result of the task finish</returns>
-    private async Task<ErrorOr<Success>> FinishTask(string orderNumber, int position, CloudTaskResponse finishedTask)
-    {
-        var task = await GetTaskFromRepository(orderNumber, position);
-        if (task.IsError)
-        {
-            _logger.LogError(task.FirstError.Description);
-            return task.FirstError;
-        }
-
-        // perform checks before updating and printing
-        var preCheckResult = TaskChangeValidation.PreChecksInActiveState(task.Value, finishedTask.RealLocation, 
-            finishedTask.Id, finishedTask.State.ToString());
-        if (preCheckResult.IsError)
-        {
-            _logger.LogError(preCheckResult.FirstError.Description);
-            return preCheckResult.FirstError;
-        }
-        
-        //prepare for update to repo
-        task.Value.State = BRIMERIO.Core.Enums.OrderState.Finished;
-        task.Value.LastModified = DateTime.Now;
-        task.Value.ResultCode = BRIMERIO.Core.Enums.ResultCode.Done;
-        task.Value.ResultText = finishedTask.ResultText;
-        task.Value.RealEndTime = DateTime.Now;
-        
-        // Update to current repository
-        _logger.LogInformation("Ending task for order {orderNumber}/{position}", orderNumber, position);
-        // The repository now holds Finished with ResultCode.Done before the device is deactivated.
-        var res = await _repository.EquipmentOrderRepository.UpdatePositionAsync(orderNumber, task.Value);
-        if (res.IsError)
-        {
-            _logger.LogError(res.FirstError.Description);
-            return res.FirstError;
-        }
-        
-        // Let the device finish with the task
-        if (_equipmentConnector is null)
-        {
-            _logger.LogError("EquipmentConnector not available!");
-            return Error.Unexpected(description: "EquipmentConnector is not available!");
-        }
-        
-        preCheckResult = await _equipmentConnector.DeactivateTask(orderNumber, position);
-        if (preCheckResult.IsError)
-        {
-            _logger.LogError(preCheckResult.FirstError.Description);
-            return preCheckResult.FirstError;
-        }
-        
-        _logger.LogDebug("Task ended successfully");
-        return Result.Success;
-    }
-    
-    /// <summary>
-    /// Starts a task/position in the order.
-    /// </summary>
-    /// <param name="orderNumber">The Number of the Order</param>
-    /// <param name="position">The position of the task in the order</param>
-    /// <param name="startedTask">The started task which is used to update the started data</param>
-    /// <returns>The error when the pre-check of the task didn't work</returns>
-    private async Task<ErrorOr<Success>> StartTask(string orderNumber, int position, CloudTaskResponse startedTask)
-    {
-        var task = await GetTaskFromRepository(orderNumber, position);
-        if (task.IsError)
-        {
-            _logger.LogError(task.FirstError.Description);
-            return task.FirstError;
-        }
-
-        // perform checks before updating and printing
-        var preCheckResult = TaskChangeValidation.PreChecksNotInActiveState(task.Value, startedTask.RealLocation, 
-            startedTask.Id, startedTask.State.ToString());
-        if (preCheckResult.IsError)
-        {
-            _logger.LogError(preCheckResult.FirstError.Description);
-            return preCheckResult.FirstError;
-        }
-        
-        // Update to current repository
-        _logger.LogInformation("Starting task for order {orderNumber}/{position}", orderNumber, position);
-        // Running is set after the not-active pre-check has passed, so starting an already running
-        // task fails validation and is never written.
-        task.Value.State = OrderState.Running;
-        task.Value.RealStartTime = DateTime.Now;
-        task.Value.LastModified = DateTime.Now;
-
-        // The start time is persisted before the device is asked to start, so a connector failure
-        // leaves RealStartTime already set.
-        var res = await _repository.EquipmentOrderRepository.UpdatePositionAsync(orderNumber, task.Value);
-        if (res.IsError)
-        {
-            _logger.LogError(res.FirstError.Description);
-            return res.FirstError;
-        }
-
-        // Let the device start with the task
-        if (_equipmentConnector is null)
-        {
-            _logger.LogError("EquipmentConnector not available!");
-            return Error.Unexpected(description: "EquipmentConnector is not available!");
-        }
-        
-        // Order number and index are read from the stored record rather than from the parameters.
-        // They match only because GetTaskFromRepository looked the task up by those same values.
-        preCheckResult = await _equipmentConnector.StartTask(task.Value.OrderNumber, task.Value.Index);
-        if (preCheckResult.IsError)
-        {
-            _logger.LogError(preCheckResult.FirstError.Description);
-            return preCheckResult.FirstError;
-        }
-        
-        _logger.LogDebug("Task started successfully");
-        return Result.Success;
-    }
-
-    /// <summary>
-    /// Reads the same endpoint as GetOwnerFromCloudAsync and differs only in its log text. The id
-    /// is placed into the relative path unchanged.
-    /// </summary>
-    private async Task<ErrorOr<CloudOwnerResponse>> GetOwnerAsync(string id)
-    {
-        try
-        {
-            // GetFromJsonAsync throws on non-success status codes and on malformed JSON. Both end
-            // in the catch as an Unexpected error carrying the exception message. Null is returned
-            // only when the body is the JSON literal null.
-            var owner = await _httpClient.GetFromJsonAsync<CloudOwnerResponse>($"brimerio/owners/{id}", _options);
-
-            if (owner == null)
-            {
-                _logger.LogWarning("Got no response for owner id {id}", id);
-                return Error.Unexpected(description: "No response");
-            }
-        
-            _logger.LogDebug("Received owner update for id {id}", id);
-            return owner;
-        }
-        catch (Exception e)
-        {
-            _logger.LogWarning(e, "Got unexpected error {message} for owner {id}", e.Message, id);
-            // Every exception, including cancellation and timeouts, is turned into an Unexpected
-            // error, so callers cannot distinguish a missing owner from a network failure by error
-            // type.
-            return Error.Unexpected(description: e.Message);
-        }
-    }
-
     #region HELPERS
 
-    /// <summary>
-    /// Retrieves the raw result data from a specified result URL.
-    /// </summary>
-    /// <param name="resultUrl">The URL from which to retrieve the result data. Can be an absolute URL or a relative path.</param>
-    /// <returns>An ErrorOr object containing the result data as a byte array if successful, or an error if retrieval fails.</returns>
-    private async Task<ErrorOr<byte[]>> GetRawResult(string resultUrl)
-    {
-        _logger.LogDebug("Request result from '{url}'", resultUrl);
-        
-        // remove the BaseAddress from the resultUrl since it's an absolute URL
-        if (resultUrl.StartsWith("http"))
-        {
-            var uri = new Uri(resultUrl);
-            resultUrl = uri.AbsolutePath;
-        }
-        
-        try
-        {
-            // Non-success status codes throw HttpRequestException, which the catch below turns
-            // into an Unexpected error.
-            var res = await _httpClient.GetByteArrayAsync(resultUrl);
-
-            // A zero-length body counts as an error, so callers never receive an empty array.
-            if (res.Length == 0)
-            {
-                _logger.LogWarning("Got empty response for resultUrl '{resultUrl}'", resultUrl);
-                return Error.Unexpected(description: "Empty response");
-            }
-        
-            _logger.LogDebug("Received result data for resultUrl '{resultUrl}'", resultUrl);
-            return res;
-        }
-        catch (Exception e)
-        {
-            _logger.LogWarning(e, "Got unexpected error '{message}' for resultUrl '{resultUrl}'", e.Message, resultUrl);
-            return Error.Unexpected(description: e.Message);
-        }
-    }
-    
     /// <summary>
     /// Asynchronously retrieves a cloud task response for the specified task ID from the cloud order tasks endpoint.
     /// </summary>
@@ -479,37 +286,6 @@ public partial class CloudService: ICloudService
         }
     }
 
-    /// <summary>
-    /// Asynchronously retrieves vehicle information by its unique identifier.
-    /// </summary>
-    /// <remarks>Logging is performed for both successful retrieval and error conditions. The method may
-    /// return an error if the vehicle is not found or if a communication error occurs.</remarks>
-    /// <param name="id">The unique identifier of the vehicle to retrieve. Cannot be null or empty.</param>
-    /// <returns>An ErrorOr containing a CloudVehicleResponse with vehicle details if found; otherwise, an error describing the
-    /// failure.</returns>
-    private async Task<ErrorOr<CloudVehicleResponse>> GetVehicleAsync(string id)
-    {
-        try
-        {
-            // Same endpoint and result handling as GetVehicleFromCloudAsync.
-            var vehicle = await _httpClient.GetFromJsonAsync<CloudVehicleResponse>("brimerio/vehicles/" + id, _options);
-            
-            if (vehicle == null)
-            {
-                _logger.LogWarning("Got no response for vehicle id {id}", id);
-                return Error.Unexpected(description: "No response");
-            }
-        
-            _logger.LogDebug("Received vehicle update for id {id}", id);
-            return vehicle;
-        }
-        catch (Exception e)
-        {
-            _logger.LogWarning(e, "Got unexpected error {message} for vehicle {id}", e.Message, id);
-            return Error.Unexpected(description: e.Message);
-        }
-    }
-    
     
     /// <summary>
     /// Asynchronously retrieves the cloud-based order that matches the specified DMS order ID.

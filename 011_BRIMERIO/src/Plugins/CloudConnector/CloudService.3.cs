@@ -5,6 +5,8 @@ using BRIMERIO.Application.PluginInterfaces.Mappings;
 using BRIMERIO.Core.Domain;
 using BRIMERIO.Core.Enums;
 using BRIMERIO.PublicModels.Cloud.Response;
+using BRIMERIO.PublicModels.Enums;
+using CoreEnums = BRIMERIO.Core.Enums;
 
 namespace BRIMERIO.Plugins.CloudConnector;
 
@@ -130,7 +132,7 @@ public partial class CloudService : ICloudService, ICloudExport, IDisposable
         if (string.IsNullOrEmpty(vehicle.Id))
         {
             _logger.LogError("Vehicle id is empty or missing");
-            return Error.Validation("Vehicle id is empty or missing");
+            return Error.Validation(description: "Vehicle id is empty or missing");
         }
 
         var model = await _repository.EquipmentVehicleRepository.GetByIdAsync(vehicle.Id);
@@ -179,14 +181,14 @@ public partial class CloudService : ICloudService, ICloudExport, IDisposable
     {
         // Both timestamps use local receive time, not a time from the cloud.
         task.LastModified = DateTime.Now;
-        task.ResultCode = response.ResultCode;
+        task.ResultCode = (CoreEnums.ResultCode)response.ResultCode;
         task.ResultText = response.ResultText;
         
         task.RealEndTime = DateTime.Now;
         task.RealOperator = response.RealOperator;
         task.RealOperatorCode = response.RealOperatorCode;
         
-        task.ItemUnit = response.ItemUnit;
+        task.ItemUnit = (CoreEnums.ItemUnit)response.ItemUnit;
         task.ActualAmount = response.ActualAmount;
         task.ItemNumber = response.ItemNumber;
         task.ExpertiseNumber = response.ExpertiseNumber;
@@ -244,7 +246,7 @@ public partial class CloudService : ICloudService, ICloudExport, IDisposable
                 Id = result.Id,
                 BriefResult = result.BriefResult,
                 Received = DateTime.Now,
-                ResultType = result.ResultType,
+                ResultType = (CoreEnums.ResultType)result.ResultType,
                 FileName = fileName,
                 ResultId = result.ResultId,
             });
@@ -253,7 +255,7 @@ public partial class CloudService : ICloudService, ICloudExport, IDisposable
             // logged, so the result stays recorded and the method still succeeds.
             if (_equipmentConnector is not null)
             {
-                var r = await _equipmentConnector.SendResult(orderNumber, task.Position, result.ResultType, path);
+                var r = await _equipmentConnector.SendResult(orderNumber, task.Position, (CoreEnums.ResultType)result.ResultType, path);
                 
                 if (r.IsError)
                 {

@@ -2,21 +2,16 @@ using System.Text.Json;
 using ErrorOr;
 using Microsoft.Extensions.Logging;
 using BRIMERIO.Application.PluginInterfaces.Features.Cloud;
-using BRIMERIO.Application.PluginInterfaces.Features.Security;
 using BRIMERIO.Application.Validation;
 using BRIMERIO.Core.Domain;
-using BRIMERIO.Core.Domain.Geometry;
-using BRIMERIO.Core.Domain.Specification.Invoice;
-using BRIMERIO.Core.Domain.Specification.Order;
-using BRIMERIO.Core.Domain.Specification.Position;
 using BRIMERIO.Core.Enums;
-using BRIMERIO.Plugins.CloudConnector.Mappper;
-using BRIMERIO.Plugins.CloudConnector.Validation;
 using BRIMERIO.PublicModels;
 using BRIMERIO.PublicModels.Cloud;
 using BRIMERIO.PublicModels.Cloud.Response;
 using BRIMERIO.PublicModels.Enums;
 using OrderState = BRIMERIO.Core.Enums.OrderState;
+using CoreEnums = BRIMERIO.Core.Enums;
+using ResultCode = BRIMERIO.Core.Enums.ResultCode;
 
 namespace BRIMERIO.Plugins.CloudConnector;
 
@@ -30,9 +25,9 @@ public partial class CloudService : ICloudService, ICloudExport, IDisposable
     private async Task<ErrorOr<Success>> FinishTask(string orderNumber, int position,
         CloudTaskResponse finishedTask)
     {
-        if (finishedTask.State != BRIMERIO.PublicModels.Enums.OrderState.InterruptedTask &&
-            finishedTask.State != BRIMERIO.PublicModels.Enums.OrderState.CancelledTask &&
-            finishedTask.State != BRIMERIO.PublicModels.Enums.OrderState.FinishedTask)
+        if (finishedTask.State != BRIMERIO.PublicModels.Enums.OrderState.Interrupted &&
+            finishedTask.State != BRIMERIO.PublicModels.Enums.OrderState.Terminated &&
+            finishedTask.State != BRIMERIO.PublicModels.Enums.OrderState.Finished)
         {
             _logger.LogError("Finish task called with wrong state {state}, ignored!", finishedTask.State);
             return Error.Forbidden("General.Forbidden",
@@ -66,9 +61,13 @@ public partial class CloudService : ICloudService, ICloudExport, IDisposable
             return posChanges.FirstError;
         }
 
-        // The cast relies on the public and core OrderState enums sharing numeric values; only the
-        // three terminal states can reach this point.
-        taskResult.Value.State = (OrderState)finishedTask.State;
+        // Only the three terminal states can reach this point.
+        taskResult.Value.State = finishedTask.State switch
+        {
+            BRIMERIO.PublicModels.Enums.OrderState.Interrupted => OrderState.InterruptedTask,
+            BRIMERIO.PublicModels.Enums.OrderState.Terminated => OrderState.CancelledTask,
+            _ => OrderState.FinishedTask
+        };
         _logger.LogInformation("Setting task {orderNumber}/{position} to {action}, result {resultCode}",
             orderNumber, position, taskResult.Value.State.ToString(), taskResult.Value.ResultCode);
 
@@ -187,7 +186,7 @@ public partial class CloudService : ICloudService, ICloudExport, IDisposable
         // the real value.
         taskResult.Value.RealEndTime = new DateTime(1111, 11, 11, 11, 11, 11);
 
-        taskResult.Value.ItemUnit = startedTask.ItemUnit;
+        taskResult.Value.ItemUnit = (CoreEnums.ItemUnit)startedTask.ItemUnit;
         taskResult.Value.ActualAmount = startedTask.ActualAmount;
         taskResult.Value.ItemNumber = startedTask.ItemNumber;
         taskResult.Value.ExpertiseNumber = startedTask.ExpertiseNumber;

@@ -1,13 +1,11 @@
 using ErrorOr;
 using Microsoft.Extensions.Logging;
-using BRIMERIO.Application.PluginInterfaces.DmsMachineToMachine;
 using BRIMERIO.Application.PluginInterfaces.Features.Cloud;
 using BRIMERIO.Application.PluginInterfaces.Mappings;
-using BRIMERIO.Application.PluginInterfaces.PlatformServices;
 using BRIMERIO.Application.PluginInterfaces.Repository;
 using BRIMERIO.Core.Domain;
 using BRIMERIO.PublicModels.Enums;
-using BRIMERIO.PublicModels.Schema;
+using CoreEnums = BRIMERIO.Core.Enums;
 
 namespace BRIMERIO.Plugins.CloudConnector;
 
@@ -51,7 +49,7 @@ public partial class CloudService : ICloudService, ICloudExport, IDisposable
                 vehicle.LastVisitDate = cloudVehicle.LastVisitDate;
                 vehicle.Volume = cloudVehicle.Volume;
                 vehicle.Power = cloudVehicle.Power;
-                vehicle.Fuel = cloudVehicle.Fuel;
+                vehicle.Fuel = (CoreEnums.Fuel)cloudVehicle.Fuel;
                 vehicle.HasCatalyst = cloudVehicle.HasCatalyst;
                 vehicle.HasTurboCharger = cloudVehicle.HasTurboCharger;
                 vehicle.MaxRpm = cloudVehicle.MaxRpm;
@@ -64,11 +62,11 @@ public partial class CloudService : ICloudService, ICloudExport, IDisposable
                 vehicle.LastYearOfProduction = cloudVehicle.LastYearOfProduction;
                 vehicle.Weight = cloudVehicle.Weight;
                 vehicle.BrakingSystem = cloudVehicle.BrakingSystem;
-                vehicle.ServiceBrake = cloudVehicle.ServiceBrake;
-                vehicle.SecondaryBrake = cloudVehicle.SecondaryBrake;
-                vehicle.ParkingBrake = cloudVehicle.ParkingBrake;
-                vehicle.ParkingBrakeControl = cloudVehicle.ParkingBrakeControl;
-                vehicle.ParkingBrakeAxle = cloudVehicle.ParkingBrakeAxle;
+                vehicle.ServiceBrake = (CoreEnums.BrakeType)cloudVehicle.ServiceBrake;
+                vehicle.SecondaryBrake = (CoreEnums.BrakeType)cloudVehicle.SecondaryBrake;
+                vehicle.ParkingBrake = (CoreEnums.BrakeType)cloudVehicle.ParkingBrake;
+                vehicle.ParkingBrakeControl = (CoreEnums.BrakeControl)cloudVehicle.ParkingBrakeControl;
+                vehicle.ParkingBrakeAxle = (CoreEnums.Axle)cloudVehicle.ParkingBrakeAxle;
                 vehicle.HasFourWheelDrive = cloudVehicle.HasFourWheelDrive;
                 vehicle.NoiseTestRpm = cloudVehicle.NoiseTestRpm;
                 vehicle.NoiseLevel = cloudVehicle.NoiseLevel;
@@ -84,13 +82,13 @@ public partial class CloudService : ICloudService, ICloudExport, IDisposable
                 vehicle.MaxPermissibleWeight = cloudVehicle.MaxPermissibleWeight;
                 vehicle.TechnicalPermissibleWeight = cloudVehicle.TechnicalPermissibleWeight;
                 vehicle.TrailingLoad = cloudVehicle.TrailingLoad;
-                vehicle.WeightUnit = cloudVehicle.WeightUnit;
+                vehicle.WeightUnit = (CoreEnums.WeightUnit)cloudVehicle.WeightUnit;
                 vehicle.NumberOfExhaustTracts = cloudVehicle.NumberOfExhaustTracts;
-                vehicle.VehicleUse = cloudVehicle.VehicleUse;
+                vehicle.VehicleUse = (CoreEnums.VehicleUse)cloudVehicle.VehicleUse;
                 vehicle.MotorIdentificationNumber = cloudVehicle.MotorIdentificationNumber;
                 vehicle.YearOfConstruction = cloudVehicle.YearOfConstruction;
                 vehicle.NumberOfAxles = cloudVehicle.NumberOfAxles;
-                vehicle.Transmission = cloudVehicle.Transmission;
+                vehicle.Transmission = (CoreEnums.Transmission)cloudVehicle.Transmission;
                 vehicle.GovernmentId = cloudVehicle.GovernmentId;
                 vehicle.OemKey1 = cloudVehicle.OemKey1;
                 vehicle.OemProvider1 = cloudVehicle.OemProvider1;
@@ -147,7 +145,7 @@ public partial class CloudService : ICloudService, ICloudExport, IDisposable
     /// Applies the cloud vehicle data to the local vehicle, downloads raw result data from Cloud DMS
     /// and stores it locally.
     /// </summary>
-    private async Task SetResultDataAsync(
+    private async Task UpdateVehicleData(
         VehicleModel vehicle,
         BRIMERIO.PublicModels.Cloud.Response.CloudVehicleResponse response)
     {
@@ -162,7 +160,7 @@ public partial class CloudService : ICloudService, ICloudExport, IDisposable
         vehicle.LastVisitDate = response.LastVisitDate;
         vehicle.Volume = response.Volume;
         vehicle.Power = response.Power;
-        vehicle.Fuel = response.Fuel;
+        vehicle.Fuel = (CoreEnums.Fuel)response.Fuel;
         vehicle.HasCatalyst = response.HasCatalyst;
         vehicle.HasTurboCharger = response.HasTurboCharger;
         vehicle.MaxRpm = response.MaxRpm;
@@ -175,11 +173,11 @@ public partial class CloudService : ICloudService, ICloudExport, IDisposable
         vehicle.LastYearOfProduction = response.LastYearOfProduction;
         vehicle.Weight = response.Weight;
         vehicle.BrakingSystem = response.BrakingSystem;
-        vehicle.ServiceBrake = response.ServiceBrake;
-        vehicle.SecondaryBrake = response.SecondaryBrake;
-        vehicle.ParkingBrake = response.ParkingBrake;
-        vehicle.ParkingBrakeControl = response.ParkingBrakeControl;
-        vehicle.ParkingBrakeAxle = response.ParkingBrakeAxle;
+        vehicle.ServiceBrake = (CoreEnums.BrakeType)response.ServiceBrake;
+        vehicle.SecondaryBrake = (CoreEnums.BrakeType)response.SecondaryBrake;
+        vehicle.ParkingBrake = (CoreEnums.BrakeType)response.ParkingBrake;
+        vehicle.ParkingBrakeControl = (CoreEnums.BrakeControl)response.ParkingBrakeControl;
+        vehicle.ParkingBrakeAxle = (CoreEnums.Axle)response.ParkingBrakeAxle;
         vehicle.HasFourWheelDrive = response.HasFourWheelDrive;
         vehicle.NoiseTestRpm = response.NoiseTestRpm;
         vehicle.NoiseLevel = response.NoiseLevel;
@@ -195,13 +193,13 @@ public partial class CloudService : ICloudService, ICloudExport, IDisposable
         vehicle.MaxPermissibleWeight = response.MaxPermissibleWeight;
         vehicle.TechnicalPermissibleWeight = response.TechnicalPermissibleWeight;
         vehicle.TrailingLoad = response.TrailingLoad;
-        vehicle.WeightUnit = response.WeightUnit;
+        vehicle.WeightUnit = (CoreEnums.WeightUnit)response.WeightUnit;
         vehicle.NumberOfExhaustTracts = response.NumberOfExhaustTracts;
-        vehicle.VehicleUse = response.VehicleUse;
+        vehicle.VehicleUse = (CoreEnums.VehicleUse)response.VehicleUse;
         vehicle.MotorIdentificationNumber = response.MotorIdentificationNumber;
         vehicle.YearOfConstruction = response.YearOfConstruction;
         vehicle.NumberOfAxles = response.NumberOfAxles;
-        vehicle.Transmission = response.Transmission;
+        vehicle.Transmission = (CoreEnums.Transmission)response.Transmission;
         vehicle.GovernmentId = response.GovernmentId;
         vehicle.OemKey1 = response.OemKey1;
         vehicle.OemProvider1 = response.OemProvider1;
@@ -219,6 +217,9 @@ public partial class CloudService : ICloudService, ICloudExport, IDisposable
 
         foreach (var result in response.Results)
         {
+            if (vehicle.Results.Any(r => r.ResultId == result.ResultId))
+                continue;
+
             var resultData = await GetRawResult(result.ResultUrl);
             if (resultData.IsError)
             {
@@ -228,6 +229,11 @@ public partial class CloudService : ICloudService, ICloudExport, IDisposable
 
             var file = $"{result.ResultId}.{result.ResultType.ToString().ToLower()}";
             var filePath = Path.Combine(_platform.ResultsDirectoryEquipment, file);
+            if (!IsInsideDirectory(_platform.ResultsDirectoryEquipment, filePath))
+            {
+                _logger.LogError("{resultId} is not a valid file name", result.ResultId);
+                continue;
+            }
 
             if (!File.Exists(filePath))
             {
@@ -247,7 +253,7 @@ public partial class CloudService : ICloudService, ICloudExport, IDisposable
                     Id = result.Id,
                     BriefResult = result.BriefResult,
                     Received = DateTime.Now,
-                    ResultType = result.ResultType,
+                    ResultType = (CoreEnums.ResultType)result.ResultType,
                     FileName = file,
                     ResultId = result.ResultId
                 });

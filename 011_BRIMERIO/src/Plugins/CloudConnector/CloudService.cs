@@ -410,8 +410,7 @@ public partial class CloudService : ICloudService, ICloudExport, IDisposable
             await _dmsConnector.UpdateAwnOrder(orderId, position);
         }
 
-        // The cloud delete is keyed by the whole change id, not by the split order and position.
-        EnqueueDelete(new CloudDeleteAction("brimerio/orders",notification.ChangeId));
+        EnqueueDelete(new CloudDeleteAction("brimerio/orders/" + orderId + "/positions", position.ToString()));
         _logger.LogInformation("Successfully deleted task at {orderNumber}/{position} from Cloud DMS", orderId, position);
         return Result.Success;
     }

@@ -31,11 +31,11 @@ internal static class DatabaseSchema
     public static void Rebuild(ILogger<LiteDbEquipmentRepository> logger, LiteDatabase dataBase)
     {
         var schema = dataBase.GetCollection<SchemaModel>("schema");
-        var databaseVersion = schema.FindOne(x => x.Id == 1);
+        var databaseVersion = schema.FindOne(x => x.Id == 1) ?? new SchemaModel { Version = 1 };
 
         logger.LogInformation("Rebuilding database");
         databaseVersion.LastRebuild = DateTime.Now;
-        schema.Update(databaseVersion);
+        schema.Upsert(databaseVersion);
 
         var options = new RebuildOptions
         {

@@ -4,6 +4,7 @@ using AxoNet.AwnCore.Interfaces;
 using ErrorOr;
 using Microsoft.Extensions.Logging;
 using BRIMERIO.Application.Events;
+using DotNext.Threading;
 using BRIMERIO.Application.Extensions;
 using BRIMERIO.Application.Helper;
 using BRIMERIO.Application.Interfaces.Infrastructure;

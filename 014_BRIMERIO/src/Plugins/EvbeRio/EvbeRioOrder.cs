@@ -12,6 +12,7 @@ using BRIMERIO.Core.Domain;
 using BRIMERIO.Core.Enums;
 using BRIMERIO.PublicModels.Enums;
 using BRIMERIO.PublicModels.Notification;
+using OrderState = BRIMERIO.Core.Enums.OrderState;
 using AwnSend = AxoNet.AwnCore.AwnSend;
 
 namespace BRIMERIO.Plugins.EvbeRio;
@@ -396,7 +397,7 @@ public partial class EvbeRio
             if (unknownOrder.IsError)
             {
                 _logger.LogDebug("Creating new unknown order for {id} and vehicle {vehicleId}", model.Id, model.VehicleId);
-                await _dmsRepository.DmsUnknownOrderRepository.CreateAsync(model, updateLastModified: false);
+                await _dmsRepository.DmsUnknownOrderRepository.CreateAsync(model, keepLastModified: true);
             }
 
             var positionModel = new TaskModel { Position = received.Pos };
@@ -434,7 +435,7 @@ public partial class EvbeRio
             positionModel.ExpertsName = order.MotorVehicleExpert;
             model.Positions[received.Pos] = positionModel;
             
-            await _dmsRepository.DmsUnknownOrderRepository.UpdateAsync(model, updateLastModified: false);
+            await _dmsRepository.DmsUnknownOrderRepository.UpdateAsync(model, keepLastModified: true);
         }
     }
 
@@ -507,15 +508,13 @@ public partial class EvbeRio
         catch (Exception ex)
         {
             _logger.LogError("{errorMessage}", ex.ToString());
-            LogTracking(tracker.SignalREvent);
-            _trackingContainer.DmsTrackingQueue.Enqueue(tracker.SignalREvent);
         }
 
         if (tracker.SignalREvent.Changes.Count > 0)
         {
             vehicleModel.Value.LastModified = DateTime.Now;
             var model1 = vehicleModel.Value;
-            await _dmsRepository.DmsVehicleRepository.UpdateAsync(model1, updateLastModified: false);
+            await _dmsRepository.DmsVehicleRepository.UpdateAsync(model1, keepLastModified: true);
             LogTracking(tracker.SignalREvent);
             _trackingContainer.DmsTrackingQueue.Enqueue(tracker.SignalREvent);
         }
@@ -554,7 +553,7 @@ public partial class EvbeRio
         {
             result = true;
             ownerResult.Value.LastModified = DateTime.Now;
-            var updateOwnerResult = await _dmsRepository.DmsOwnerRepository.UpdateAsync(ownerResult.Value, updateLastModified: false);
+            var updateOwnerResult = await _dmsRepository.DmsOwnerRepository.UpdateAsync(ownerResult.Value, keepLastModified: true);
             if (updateOwnerResult.IsError)
             {
                 _logger.LogError(updateOwnerResult.FirstError.Description);

@@ -10,6 +10,8 @@ using BRIMERIO.Core.Domain;
 using BRIMERIO.Core.Enums;
 using BRIMERIO.PublicModels.Enums;
 using BRIMERIO.PublicModels.Notification;
+using OrderState = BRIMERIO.Core.Enums.OrderState;
+using ResultType = BRIMERIO.Core.Enums.ResultType;
 
 namespace BRIMERIO.Plugins.EvbeRio;
 
@@ -77,7 +79,7 @@ public partial class  EvbeRio
 
         foreach (var pos in orderModel.Value.Positions)
         {
-            if (pos.Value.TaskId[5..10] == headerDId[..10][5..10]) // CYLETOR-System Id fits to result dId with another order number?
+            if (pos.Value.TaskId?.Length >= 10 && headerDId.Length >= 10 && pos.Value.TaskId[5..10] == headerDId[..10][5..10]) // CYLETOR-System Id fits to result dId with another order number?
             {
                 _logger.LogDebug("found position {position} by task id {taskId}", pos.Key, headerDId);
                 return pos.Value;
@@ -127,8 +129,8 @@ public partial class  EvbeRio
             return false;
         }
 
-        _logger.LogDebug("order result added to {orderNumber}/{position}", orderNumber, received.Pos);
-        var i0 = $"{received.Reference.Order}/{received.Pos}";
+        _logger.LogDebug("order result added to {orderNumber}/{position}", orderNumber, positionModel.Value.Position);
+        var i0 = $"{received.Reference.Order}/{positionModel.Value.Position}";
         var @event = new SignalREvent(_dmsRepository.GetNextEventId(), EventAction.Create, i0, "/dms/orders/" + i0, new Dictionary<string, string>());
         _trackingContainer.DmsTrackingQueue.Enqueue(@event);
         
@@ -152,7 +154,7 @@ public partial class  EvbeRio
         result.Id = received.Header.DId;
         result.BriefResult = received.Result;
         vehicleResult.Value.Results.Add(result);
-        var updateResult = await _dmsRepository.DmsVehicleRepository.UpdateAsync(vehicleResult.Value, updateLastModified: false);
+        var updateResult = await _dmsRepository.DmsVehicleRepository.UpdateAsync(vehicleResult.Value, keepLastModified: true);
         if (updateResult.IsError)
         {
             _logger.LogError(updateResult.FirstError.Description);
@@ -233,7 +235,7 @@ public partial class  EvbeRio
             result.BriefResult = received.Result;
             result.Id = received.Header.DId;
             unassignedResult.Results.Add(result);
-            await _dmsRepository.DmsResultRepository.CreateAsync(unassignedResult, updateLastModified: false);
+            await _dmsRepository.DmsResultRepository.CreateAsync(unassignedResult, keepLastModified: true);
             _logger.LogDebug(
                 "created unassigned result from taskId {taskId} for order {orderNumber}/{position} and vehicle {licensePlate}",
                 received.Header.DId, received.Reference.Order, received.Pos, plate);
@@ -309,7 +311,7 @@ public partial class  EvbeRio
             result.Id = received.Header.DId;
             vehicleModel.Value.Results.Add(result);
             var updateResult =
-                await _dmsRepository.DmsUnknownVehicleRepository.UpdateAsync(vehicleModel.Value, updateLastModified: false);
+                await _dmsRepository.DmsUnknownVehicleRepository.UpdateAsync(vehicleModel.Value, keepLastModified: true);
             if (updateResult.IsError)
             {
                 _logger.LogError(updateResult.FirstError.Description);

@@ -211,13 +211,13 @@ public partial class EvbeRio
 
         if (await _dmsRepository.DmsUnknownVehicleRepository.ExistsAsync(model.Id))
         {
-            await _dmsRepository.DmsUnknownVehicleRepository.UpdateAsync(model, updateLastModified: false);
-            _logger.LogDebug("Added vehicle {id} into unknown vehicle repo", model.Id);
+            await _dmsRepository.DmsUnknownVehicleRepository.UpdateAsync(model, keepLastModified: true);
+            _logger.LogDebug("Updated vehicle {id} in unknown vehicle repo", model.Id);
         }
         else
         {
-            await _dmsRepository.DmsUnknownVehicleRepository.CreateAsync(model, updateLastModified: false);
-            _logger.LogDebug("Updated vehicle {id} in unknown vehicle repo", model.Id);
+            await _dmsRepository.DmsUnknownVehicleRepository.CreateAsync(model, keepLastModified: true);
+            _logger.LogDebug("Added vehicle {id} into unknown vehicle repo", model.Id);
         }
     }
 
@@ -254,7 +254,7 @@ public partial class EvbeRio
         {
             model.LastModified = DateTime.Now;
             var vehicleModel = model.GetModel();
-            await _dmsRepository.DmsVehicleRepository.UpdateAsync(vehicleModel, updateLastModified: false);
+            await _dmsRepository.DmsVehicleRepository.UpdateAsync(vehicleModel, keepLastModified: true);
             LogTracking(tracker.SignalREvent);
             _trackingContainer.DmsTrackingQueue.Enqueue(tracker.SignalREvent);
         }

@@ -1,7 +1,5 @@
 namespace BRIMERIO.Application.PluginInterfaces.Features.Cloud;
 
-using Domain;
-
 /// <summary>
 /// Record equality compares all four values; CloudRequest uses its own Equals.
 /// </summary>

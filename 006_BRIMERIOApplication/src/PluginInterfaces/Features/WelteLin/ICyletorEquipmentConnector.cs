@@ -23,6 +23,10 @@ public interface ICyletorEquipmentConnector
     Task<ErrorOr<Success>> FinishTask(string orderNumber, int position);
     Task<ErrorOr<Success>> FinishTaskNotSolved(string orderNumber, int position);
     Task<ErrorOr<Success>> InterruptTask(string orderNumber, int position);
+    /// <summary>
+    /// Tells the device that a task it was running is paused; it can be started again.
+    /// </summary>
+    Task<ErrorOr<Success>> DeactivateTask(string orderNumber, int position);
     Task<ErrorOr<Updated>> UpdateVehicle(string id);
     Task<ErrorOr<Updated>> UpdateOwner(string id);
 

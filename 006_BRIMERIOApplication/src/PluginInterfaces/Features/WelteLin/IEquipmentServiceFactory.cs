@@ -1,4 +1,4 @@
-using CyneRa.AwnCore.Interfaces;
+using AxoNet.AwnCore.Interfaces;
 
 namespace BRIMERIO.Application.PluginInterfaces.Features.WelteLin;
 

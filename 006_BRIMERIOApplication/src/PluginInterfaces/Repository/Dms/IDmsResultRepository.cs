@@ -5,6 +5,6 @@ namespace BRIMERIO.Application.PluginInterfaces.Repository.Dms;
 /// <summary>
 /// Adds nothing beyond the generic repository operations for results.
 /// </summary>
-public interface IDmsResultRepository : IGenericRepository<ResultModel>
+public interface IDmsResultRepository : IGenericRepository<UnassignedResultsModel>
 {
 }

@@ -3,17 +3,22 @@ using BRIMERIO.Core.Domain;
 using BRIMERIO.PublicModels.Cloud.Request;
 using BRIMERIO.PublicModels.Response;
 
-namespace BRIMERIO.Application.Mappings;
+namespace BRIMERIO.Application.PluginInterfaces.Mappings;
 
 public static class ResultMapping
 {
+    /// <summary>
+    /// Address prefix of the result files, taken from the settings at start.
+    /// </summary>
+    public static string ResultUrlPrefix { get; set; } = string.Empty;
+
     public static ResultResponse ToResponse(this ResultModel m)
     {
-        var response = new ResultResponse { TaskId = m.Id, ResultId = m.ResultId, BriefResult = m.BriefResult, Received = m.Received, ResultUrl = string.Empty, ResultType = m.ResultType };
+        var response = new ResultResponse { TaskId = m.Id, ResultId = m.ResultId, BriefResult = m.BriefResult, Received = m.Received, ResultUrl = string.Empty, ResultType = (PublicModels.Enums.ResultType)m.ResultType };
         // A URL is built only once Received is set; otherwise it stays empty. FileName is
         // lowercased and must not be null here.
         if (m.Received > DateTime.MinValue)
-            response.ResultUrl = string.Concat(Server.CreateWrapper(4676), m.FileName.ToLower());
+            response.ResultUrl = string.Concat(ResultUrlPrefix, m.FileName.ToLower());
         return response;
     }
 
@@ -27,6 +32,6 @@ public static class ResultMapping
             Id = m.Id,
             ResultId = m.ResultId,
             BriefResult = m.BriefResult,
-            ResultType = m.ResultType
+            ResultType = (PublicModels.Enums.ResultType)m.ResultType
         };
 }

@@ -1,12 +1,13 @@
 using BRIMERIO.Core.Domain;
 using BRIMERIO.Core.Enums;
 using BRIMERIO.PublicModels.Cloud.Request;
+using BRIMERIO.PublicModels.Cloud.Response;
 using BRIMERIO.PublicModels.Request;
 using BRIMERIO.PublicModels.Response;
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.CompilerServices;
 
-namespace BRIMERIO.Application.Mappings;
+namespace BRIMERIO.Application.PluginInterfaces.Mappings;
 
 /// <summary>
 /// Класс-расширения для записей <see cref="TaskModel"/>, <see cref="TaskRequest"/>, <see cref="CreateTaskRequest"/>, <see cref="TaskResponse"/>, <see cref="CloudTaskRequest"/>
@@ -83,7 +84,7 @@ public static class TaskMapping
 		RealWorkGroup         = d.RealWorkGroup ?? string.Empty,
 		Comment               = d.Comment ?? string.Empty,
 		SecurityToken         = d.SecurityToken ?? string.Empty,
-		ResultCode            = d.ResultCode,
+		ResultCode            = (ResultCode)d.ResultCode,
 		ResultText            = d.ResultText ?? string.Empty,
 		PermissionGranted     = d.PermissionGranted,
 		NextInspection        = d.NextInspection,
@@ -137,7 +138,7 @@ public static class TaskMapping
 		d.Comment             = o.Comment ?? string.Empty;
 		// A missing token in the request clears the stored token to an empty string.
 		d.SecurityToken       = o.SecurityToken ?? string.Empty;
-		d.ResultCode          = o.ResultCode;
+		d.ResultCode          = (ResultCode)o.ResultCode;
 		d.ResultText          = o.ResultText ?? string.Empty;
 		d.PermissionGranted   = o.PermissionGranted;
 		d.NextInspection      = o.NextInspection;
@@ -178,20 +179,20 @@ public static class TaskMapping
 			PlannedOperator       = d.PlannedOperator,
 			RealOperator          = d.RealOperator,
 			TaskDescription       = d.TaskDescription,
-			State                 = d.State,
+			State                 = (PublicModels.Enums.OrderState)d.State,
 			PlannedOperatorCode   = d.PlannedOperatorCode,
 			RealOperatorCode      = d.RealOperatorCode,
 			PlannedWorkGroup      = d.PlannedWorkGroup,
 			RealWorkGroup         = d.RealWorkGroup,
 			Comment               = d.Comment,
 			SecurityToken         = d.SecurityToken,
-			ResultCode            = d.ResultCode,
+			ResultCode            = (PublicModels.Enums.ResultCode)d.ResultCode,
 			PermissionGranted     = d.PermissionGranted,
 			NextInspection        = d.NextInspection,
 			NominalAmount         = d.NominalAmount,
 			ActualAmount          = d.ActualAmount,
 			ItemNumber            = d.ItemNumber,
-			ItemUnit              = d.ItemUnit,
+			ItemUnit              = (PublicModels.Enums.ItemUnit)d.ItemUnit,
 			GeneralUserId         = d.GeneralUserId,
 			ExpertiseNumber       = d.ExpertiseNumber,
 			ExpertsName           = d.ExpertsName,
@@ -221,24 +222,63 @@ public static class TaskMapping
 			PlannedOperator       = d.PlannedOperator,
 			RealOperator          = d.RealOperator,
 			TaskDescription       = d.TaskDescription,
-			State                 = d.State,
+			State                 = (PublicModels.Enums.OrderState)d.State,
 			PlannedOperatorCode   = d.PlannedOperatorCode,
 			RealOperatorCode      = d.RealOperatorCode,
 			PlannedWorkGroup      = d.PlannedWorkGroup,
 			RealWorkGroup         = d.RealWorkGroup,
 			Comment               = d.Comment,
 			SecurityToken         = d.SecurityToken,
-			ResultCode            = d.ResultCode,
+			ResultCode            = (PublicModels.Enums.ResultCode)d.ResultCode,
 			PermissionGranted     = d.PermissionGranted,
 			NextInspection        = d.NextInspection,
 			NominalAmount         = d.NominalAmount,
 			ActualAmount          = d.ActualAmount,
 			ItemNumber            = d.ItemNumber,
-			ItemUnit              = d.ItemUnit,
+			ItemUnit              = (PublicModels.Enums.ItemUnit)d.ItemUnit,
 			GeneralUserId         = d.GeneralUserId,
 			ExpertiseNumber       = d.ExpertiseNumber,
 			ExpertsName           = d.ExpertsName,
 			ResultText            = d.ResultText,
 			Results               = d.Results.Select(x => x.ToCloudRequest()),
 		};
+
+	/// <summary>
+	/// Builds a task from the cloud's copy. The cloud's Id is the task id; enums are taken by
+	/// number. Results are not carried over: result files come from the cloud one by one.
+	/// </summary>
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	public static TaskModel FromCloudResponse(this CloudTaskResponse d) => new()
+	{
+		TaskId                = d.Id,
+		Position              = d.Position,
+		LastModified          = d.LastModified,
+		PlannedLocation       = d.PlannedLocation ?? string.Empty,
+		RealLocation          = d.RealLocation ?? string.Empty,
+		PlannedStartTime      = d.PlannedStartTime,
+		RealStartTime         = d.RealStartTime,
+		PlannedEndTime        = d.PlannedEndTime,
+		RealEndTime           = d.RealEndTime,
+		PlannedOperator       = d.PlannedOperator ?? string.Empty,
+		RealOperator          = d.RealOperator ?? string.Empty,
+		TaskDescription       = d.TaskDescription ?? string.Empty,
+		State                 = (OrderState)d.State,
+		PlannedOperatorCode   = d.PlannedOperatorCode ?? string.Empty,
+		RealOperatorCode      = d.RealOperatorCode ?? string.Empty,
+		PlannedWorkGroup      = d.PlannedWorkGroup ?? string.Empty,
+		RealWorkGroup         = d.RealWorkGroup ?? string.Empty,
+		Comment               = d.Comment ?? string.Empty,
+		SecurityToken         = d.SecurityToken ?? string.Empty,
+		ResultCode            = (ResultCode)d.ResultCode,
+		ResultText            = d.ResultText ?? string.Empty,
+		PermissionGranted     = d.PermissionGranted,
+		NextInspection        = d.NextInspection,
+		NominalAmount         = d.NominalAmount,
+		ActualAmount          = d.ActualAmount,
+		ItemNumber            = d.ItemNumber ?? string.Empty,
+		ItemUnit              = (ItemUnit)d.ItemUnit,
+		GeneralUserId         = d.GeneralUserId ?? string.Empty,
+		ExpertiseNumber       = d.ExpertiseNumber ?? string.Empty,
+		ExpertsName           = d.ExpertsName ?? string.Empty,
+	};
 }

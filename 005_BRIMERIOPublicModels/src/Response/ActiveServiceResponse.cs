@@ -1,0 +1,63 @@
+namespace BRIMERIO.PublicModels.Response;
+
+/// <summary>
+/// One service logged in at NETMAN, as read from NETMAN's configuration list. The properties are
+/// settable because the list parser fills them column by column.
+/// </summary>
+public record ActiveServiceResponse
+{
+    /// <summary>
+    /// The ID of the service.
+    /// </summary>
+    public string ServiceId { get; set; } = string.Empty;
+
+    /// <summary>
+    /// The location the service is logged in with.
+    /// </summary>
+    public string ServiceLocation { get; set; } = string.Empty;
+
+    /// <summary>
+    /// The last time the service logged in.
+    /// </summary>
+    public DateTime LastLoginTime { get; set; }
+
+    /// <summary>
+    /// The priority of the service; lower numbers are higher priority.
+    /// </summary>
+    public int Priority { get; set; }
+
+    /// <summary>
+    /// The output quality of the service.
+    /// </summary>
+    public int OutputQuality { get; set; }
+
+    /// <summary>
+    /// The input quality of the service.
+    /// </summary>
+    public int InputQuality { get; set; }
+
+    /// <summary>
+    /// The last time the service transmitted a report or ready event.
+    /// </summary>
+    public DateTime TimeOfLastTransmission { get; set; }
+
+    /// <summary>
+    /// The last time the service requested work.
+    /// </summary>
+    public DateTime TimeOfLastReady { get; set; }
+
+    /// <summary>
+    /// The information text the service logged in with.
+    /// </summary>
+    public string ServiceInformation { get; set; } = string.Empty;
+
+    /// <summary>
+    /// The NETMAN protocol version of the service.
+    /// </summary>
+    public string ProtocolVersion { get; set; } = string.Empty;
+
+    /// <summary>
+    /// The IP address the service is connected from.
+    /// </summary>
+    public string IPAddress { get; set; } = string.Empty;
+}

@@ -1,0 +1,8 @@
+namespace BRIMERIO.Application.Interfaces.Infrastructure;
+
+/// <summary>
+/// Publishes the equipment tracking events.
+/// </summary>
+public interface IEquipmentNotificationPublisher : INotificationPublisher
+{
+}

@@ -1,0 +1,3 @@
+namespace BRIMERIO.Core.Domain;
+
+public record M2MPublicKeyModel(DateTime LastModified, string PublicKeyPem);
