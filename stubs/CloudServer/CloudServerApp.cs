@@ -38,8 +38,11 @@ public static class CloudServerApp
         var store = new ConcurrentDictionary<string, (byte[] Body, string ContentType)>();
         var devices = new ConcurrentDictionary<Guid, Device>();
         var eventId = 0;
-        using var issuer = CreateIssuer();
-        var issuerPfx = issuer.Export(X509ContentType.Pfx);
+        var issuerPfx = new Lazy<byte[]>(() =>
+        {
+            using var issuer = CreateIssuer();
+            return issuer.Export(X509ContentType.Pfx);
+        });
 
         bool Authorized(HttpContext context)
         {
@@ -152,8 +155,9 @@ public static class CloudServerApp
                 .OrderBy(e => e.Key)
                 .Select(e => JsonDocument.Parse(e.Value.Body).RootElement)
                 .ToList();
-            // "brimerio/vehicles" or "brimerio/orders/1/positions" name a list, the next level an item.
-            return children.Count > 0 || path.Split('/').Length % 2 == 1 ? Results.Json(children) : Results.NotFound();
+            // The lists the cloud code reads are answered even when empty.
+            string[] lists = ["vehicles", "owners", "orders", "positions"];
+            return children.Count > 0 || lists.Contains(key[(key.LastIndexOf('/') + 1)..]) ? Results.Json(children) : Results.NotFound();
         });
         app.MapDelete("/brimerio/{**path}", (string path) =>
         {
@@ -166,7 +170,7 @@ public static class CloudServerApp
         // "WelteLin" issuer, as PFX without password.
         app.MapGet("/certificates/{hostName}", (string hostName) =>
         {
-            using var ca = X509CertificateLoader.LoadPkcs12(issuerPfx, null);
+            using var ca = X509CertificateLoader.LoadPkcs12(issuerPfx.Value, null);
             using var key = RSA.Create(2048);
             var request = new CertificateRequest($"CN={hostName}", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
             var san = new SubjectAlternativeNameBuilder();

@@ -123,7 +123,7 @@ public class CameraRegistrationsController : ControllerBase
 
         // Points at the GetRegistration action, so the Location header resolves to
         // registrations/{registration} on this controller.
-        return CreatedAtAction("GetRegistration", new { registration });
+        return CreatedAtAction("GetRegistration", new { registration }, null);
     }
 
     [BrimerioAuthorize]

@@ -1,0 +1,72 @@
+using System.Net;
+using System.Text.Json;
+using BRIMERIO.Application.Interfaces.Platform;
+using BRIMERIO.Model;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
+
+namespace BRIMERIO.Tests.Host;
+
+[CollectionDefinition("Host", DisableParallelization = true)]
+public class HostCollection
+{
+}
+
+[Collection("Host")]
+public class ProgramTests : IDisposable
+{
+    private readonly ProgramEnvironment _environment = new();
+
+    public void Dispose() => _environment.Dispose();
+
+    [Theory]
+    [InlineData(true, HttpStatusCode.OK)]
+    [InlineData(false, HttpStatusCode.NotFound)]
+    public async Task SavedSettings_SwitchTheSwaggerDocument(bool swaggerUiEnabled, HttpStatusCode expected)
+    {
+        Directory.CreateDirectory(_environment.AppDirectory);
+        var settings = new RuntimeSettings { SwaggerUiEnabled = swaggerUiEnabled, CleanupDaysOrders = 7 };
+        await File.WriteAllTextAsync(Path.Combine(_environment.AppDirectory, "brimerio.settings"),
+            JsonSerializer.Serialize(settings, new JsonSerializerOptions(JsonSerializerDefaults.Web)));
+
+        await using var factory = ProgramEnvironment.CreateFactory();
+        using var response = await factory.CreateClient().GetAsync("/swagger/v1/swagger.json");
+
+        Assert.Equal(expected, response.StatusCode);
+        Assert.Equal(7, factory.Services.GetRequiredService<IRuntimeSettings>().CleanupDaysOrders);
+    }
+
+    [Fact]
+    public async Task FirstStart_CreatesItsFiles_AndStopClosesTheStores()
+    {
+        string log;
+        await using (var factory = ProgramEnvironment.CreateFactory())
+        {
+            using var response = await factory.CreateClient().GetAsync("/api-docs");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+
+            // stopped as Ctrl+C stops it; Main logs its last line once the host has stopped
+            factory.Services.GetRequiredService<IHostApplicationLifetime>().StopApplication();
+            log = await ReadLogUntilAsync("----------------");
+        }
+
+        Assert.Contains("Repositories closed", log);
+
+        // the default endpoint file is copied into the app directory, HTTP only
+        var endpoints = await File.ReadAllTextAsync(Path.Combine(_environment.AppDirectory, "brimerio.endpoint.json"));
+        Assert.Contains("http://*:23235", endpoints);
+        Assert.DoesNotContain("Https", endpoints);
+    }
+
+    private async Task<string> ReadLogUntilAsync(string text)
+    {
+        var log = string.Empty;
+        for (var i = 0; i < 100 && !log.Contains(text); i++)
+        {
+            await Task.Delay(100);
+            log = string.Join("\n", Directory.GetFiles(Path.Combine(_environment.AppDirectory, "logs"), "brimerio-*.log").Select(File.ReadAllText));
+        }
+
+        return log;
+    }
+}
