@@ -11,13 +11,15 @@ namespace BRIMERIO.Tests.Host;
 /// </summary>
 internal sealed class ProgramEnvironment : IDisposable
 {
-    private static readonly string[] Variables = ["XDG_DATA_HOME", "userMode", "Netman__Address", "CertificateServer__Url"];
+    private static readonly string[] Variables = ["XDG_DATA_HOME", "HOME", "userMode", "Netman__Address", "CertificateServer__Url"];
     private readonly Dictionary<string, string?> _saved = Variables.ToDictionary(v => v, Environment.GetEnvironmentVariable);
     private readonly string _home = Directory.CreateTempSubdirectory("brimerio-host-").FullName;
 
     public ProgramEnvironment()
     {
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", _home);
+        // the user's certificate store (~/.dotnet/corefx/cryptography/x509stores) goes there too
+        Environment.SetEnvironmentVariable("HOME", _home);
         Environment.SetEnvironmentVariable("userMode", "true");
         Environment.SetEnvironmentVariable("Netman__Address", NetmanAddress);
         // nothing listens there: the certificate download fails at once

@@ -1,7 +1,10 @@
 using System.Net;
 using System.Text.Json;
 using BRIMERIO.Application.Interfaces.Platform;
+using BRIMERIO.Core.Enums;
+using BRIMERIO.Helper;
 using BRIMERIO.Model;
+using BRIMERIO.Tests.Cloud;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 
@@ -56,6 +59,26 @@ public class ProgramTests : IDisposable
         var endpoints = await File.ReadAllTextAsync(Path.Combine(_environment.AppDirectory, "brimerio.endpoint.json"));
         Assert.Contains("http://*:23235", endpoints);
         Assert.DoesNotContain("Https", endpoints);
+    }
+
+    [Fact]
+    public async Task SslEnabled_InstallsTheWelteLinCertificate_AndWritesTheHttpsEndpoint()
+    {
+        await using var certificateServer = await CloudConnectorTests.StartCloudAsync();
+        Environment.SetEnvironmentVariable("CertificateServer__Url", CloudConnectorTests.Address(certificateServer));
+        Directory.CreateDirectory(_environment.AppDirectory);
+        await File.WriteAllTextAsync(Path.Combine(_environment.AppDirectory, "brimerio.settings"), """{ "sslEnabled": true }""");
+
+        await using var factory = ProgramEnvironment.CreateFactory();
+        factory.CreateClient().Dispose();
+
+        var certificateHelper = factory.Services.GetRequiredService<ICertificateHelper>();
+        Assert.Equal(CertificateStatus.AutoCert, certificateHelper.CertificateStatus);
+        var endpoints = await File.ReadAllTextAsync(Path.Combine(_environment.AppDirectory, "brimerio.endpoint.json"));
+        Assert.Contains("https://*:23236", endpoints);
+        Assert.Contains($"\"Subject\": \"{certificateHelper.SelectedCertificateHostname}\"", endpoints);
+        // the selection is saved, so the next start finds the certificate installed
+        Assert.Contains(certificateHelper.SelectedCertificate!.Thumbprint, await File.ReadAllTextAsync(Path.Combine(_environment.AppDirectory, "brimerio.settings")));
     }
 
     private async Task<string> ReadLogUntilAsync(string text)
