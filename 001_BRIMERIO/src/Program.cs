@@ -170,7 +170,7 @@ namespace BRIMERIO
                 options.DefaultChallengeScheme = "Cookies";
             }).AddCookie(options =>
             {
-                options.LoginPath = "/";
+                options.LoginPath = "/login";
                 // The Secure flag is set only when the request came over HTTPS.
                 options.Cookie.SecurePolicy = CookieSecurePolicy.SameAsRequest;
                 options.Cookie.HttpOnly = true;
@@ -254,6 +254,7 @@ namespace BRIMERIO
 
             //Get AppSettings and fill model and allow it to be Singleton per interface
             _ = builder.Services.Configure<AppSettings>(builder.Configuration.GetSection("AppSettings"));
+            Application.PluginInterfaces.Mappings.ResultMapping.ResultUrlPrefix = builder.Configuration["ResultMapping:ResultUrlPrefix"] ?? string.Empty;
             // TryAdd keeps an earlier registration of the interface if one exists.
             builder.Services.TryAddSingleton<IRuntimeSettings, Model.RuntimeSettings>();
             _ = builder.Services.AddEvbeRio();

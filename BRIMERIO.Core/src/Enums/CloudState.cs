@@ -14,7 +14,6 @@ public enum CloudState
     NoResponse,
     AuthenticationFailed,
     UrlRequired,
-    UrlNotValid,
     CloudAlreadyExists,
     HotLineNotValid,
     PrivacyPolicyNotValid,
@@ -24,14 +23,17 @@ public enum CloudState
     DeviceInfoNotValid,
     NotificationNotWorking,
     ReportFailed,
-    Outdated,
-    PermanentlyUnavailable,
-    WrongConfig,
     Ok = Healthy,
     CloudEndpointNotHealthy = Unhealthy,
     NotCloudHealthy = Unhealthy,
     LoginFailed = AuthenticationFailed,
     AlreadyExists = CloudAlreadyExists,
     HotlineNotValid = HotLineNotValid,
-    LicenceNotValid = LicenseNotValid
+    LicenceNotValid = LicenseNotValid,
+    // the cloud service's health states and the check's invalid url, under the names the status
+    // grid reads: no answer to the health check, an unhealthy cloud, an unsupported mode/data
+    Outdated = NoResponse,
+    PermanentlyUnavailable = Unhealthy,
+    WrongConfig = UnsupportedConfiguration,
+    UrlNotValid = UrlRequired
 }

@@ -3,6 +3,7 @@ using System.Net.Http.Json;
 using System.Security.Cryptography;
 using System.Text;
 using BRIMERIO.Tests.Device;
+using BRIMERIO.Tests.Equipment;
 
 namespace BRIMERIO.Tests.Api;
 
@@ -50,10 +51,8 @@ public class DmsApiTests(ApiProgram program)
             Text("{\"id\":\"M2M01\",\"inventory\":{\"items\":[1,2]}}", "application/json"))).StatusCode);
         await DeviceHost.WaitUntil(() => client.GetAsync("dms/m2m/data/M2M01").Result.IsSuccessStatusCode);
         var plain = (await program.GetJsonAsync("dms/m2m/data/M2M01")).AsArray().Single()!;
-        using var aes = Aes.Create();
-        aes.Key = rsa.Decrypt(Convert.FromBase64String((string)plain["encryptedSessionKey"]!), RSAEncryptionPadding.OaepSHA256);
-        var data = Convert.FromBase64String((string)plain["data"]!);
-        Assert.Equal("{\"inventory\":{\"items\":[1,2]}}", Encoding.UTF8.GetString(aes.DecryptCbc(data[16..], data[..16])));
+        Assert.Equal("{\"inventory\":{\"items\":[1,2]}}",
+            EquipmentConnectorTests.DecryptM2M(rsa, (string)plain["encryptedSessionKey"]!, (string)plain["data"]!));
 
         var encrypted = new { id = "M2M01", encryptedSessionKey = "a2V5", data = "ZGF0YQ==" };
         Assert.Equal(HttpStatusCode.BadRequest, (await client.PutAsJsonAsync("equipment/m2m/data", encrypted with { data = "" })).StatusCode);

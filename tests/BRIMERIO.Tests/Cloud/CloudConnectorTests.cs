@@ -12,6 +12,7 @@ using BRIMERIO.PublicModels.Cloud.Request;
 using BRIMERIO.PublicModels.Enums;
 using BRIMERIO.PublicModels.Notification;
 using BRIMERIO.Tests.Repositories;
+using BRIMERIO.Tests.UseCases;
 using CloudServer;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting.Server;
@@ -23,6 +24,7 @@ namespace BRIMERIO.Tests.Cloud;
 /// <summary>
 /// The cloud connector as AddCloudConnector wires it, against the cloud stand-in on 127.0.0.1.
 /// </summary>
+[Collection("LiteDb")]
 public sealed class CloudConnectorTests : IAsyncLifetime
 {
     private readonly TestSettings _settings = new();
@@ -135,23 +137,6 @@ public sealed class CloudConnectorTests : IAsyncLifetime
                 return done(value) ? value : throw new TimeoutException();
             await Task.Delay(100);
         }
-    }
-
-    private sealed class TestSettings : IRuntimeSettings
-    {
-        public void Update(IRuntimeSettings settings) { }
-        public CertificateStatus CertificateStatus { get; set; }
-        public int CleanupDaysOrders { get; set; }
-        public int CleanupDaysResults { get; set; }
-        public int CleanupDaysM2M { get; set; }
-        public int CleanupDaysLpr { get; set; }
-        public List<CloudApi> CloudApis { get; set; } = [];
-        public string Language { get; set; } = "en";
-        public string LogLevel { get; set; } = "Info";
-        public string SelectedCertificateThumbprint { get; set; } = string.Empty;
-        public bool SslEnabled { get; set; }
-        public bool SwaggerUiEnabled { get; set; }
-        public string Version => "test";
     }
 }
 

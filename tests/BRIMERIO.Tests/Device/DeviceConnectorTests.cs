@@ -12,6 +12,7 @@ namespace BRIMERIO.Tests.Device;
 /// The DMS connector (EvbeRio), the LPR connector and the licence relay against the NETMAN stand-in,
 /// with the test playing a device on the same NETMAN.
 /// </summary>
+[Collection("LiteDb")]
 public sealed class DeviceConnectorTests : IAsyncLifetime
 {
     private readonly DeviceHost _host = new();

@@ -7,8 +7,6 @@ using BRIMERIO.Application.PluginInterfaces.Features.Cloud;
 using BRIMERIO.Application.PluginInterfaces.Features.WelteLin;
 using BRIMERIO.Application.PluginInterfaces.Repository.Dms;
 using BRIMERIO.Application.PluginInterfaces.Repository.Equipment;
-using BRIMERIO.Core.Enums;
-using BRIMERIO.Core.Model;
 using BRIMERIO.Plugins.CloudConnector;
 using BRIMERIO.Plugins.CyletorDeviceLicenseRelayService;
 using BRIMERIO.Plugins.CyletorEquipmentConnector;
@@ -19,6 +17,7 @@ using BRIMERIO.Plugins.Repository.Dms.LiteDb;
 using BRIMERIO.Plugins.Repository.Equipment.LiteDb;
 using BRIMERIO.PublicModels.Notification;
 using BRIMERIO.Tests.Repositories;
+using BRIMERIO.Tests.UseCases;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using MvvmGen.Events;
@@ -56,7 +55,7 @@ internal sealed class DeviceHost : IEventSubscriber<StateChangedEvent>, IAsyncDi
             .AddLogging()
             .AddSingleton<IConfiguration>(new ConfigurationBuilder().AddInMemoryCollection(netman).Build())
             .AddSingleton<IEventAggregator>(events)
-            .AddSingleton<IRuntimeSettings>(new Settings())
+            .AddSingleton<IRuntimeSettings>(new TestSettings())
             .AddLiteDbDmsRepository()
             .AddLiteDbEquipmentRepository()
             .AddCloudConnector()
@@ -70,6 +69,7 @@ internal sealed class DeviceHost : IEventSubscriber<StateChangedEvent>, IAsyncDi
 
     public string Address { get; } = "127.0.0.1:" + Guid.NewGuid().ToString("N");
     public TestPlatform Platform { get; } = new();
+    public IServiceProvider Services => _provider;
     public int StateChanges => _stateChanges;
     public IEvbeRio EvbeRio => _provider.GetRequiredService<IEvbeRio>();
     public ICyletorLprConnector Lpr => _provider.GetRequiredService<ICyletorLprConnector>();
@@ -125,22 +125,5 @@ internal sealed class DeviceHost : IEventSubscriber<StateChangedEvent>, IAsyncDi
         await Task.Delay(500);
         Dms.Close();
         await _provider.DisposeAsync();
-    }
-
-    private sealed class Settings : IRuntimeSettings
-    {
-        public void Update(IRuntimeSettings settings) { }
-        public CertificateStatus CertificateStatus { get; set; }
-        public int CleanupDaysOrders { get; set; }
-        public int CleanupDaysResults { get; set; }
-        public int CleanupDaysM2M { get; set; }
-        public int CleanupDaysLpr { get; set; }
-        public List<CloudApi> CloudApis { get; set; } = [];
-        public string Language { get; set; } = "en";
-        public string LogLevel { get; set; } = "Info";
-        public string SelectedCertificateThumbprint { get; set; } = string.Empty;
-        public bool SslEnabled { get; set; }
-        public bool SwaggerUiEnabled { get; set; }
-        public string Version => "test";
     }
 }

@@ -14,6 +14,7 @@ namespace BRIMERIO.Tests.Equipment;
 /// The equipment connector and the history connector against the NETMAN stand-in, with the DMS
 /// connector and a device (played by the test) on the same NETMAN.
 /// </summary>
+[Collection("LiteDb")]
 public sealed class EquipmentConnectorTests : IAsyncLifetime
 {
     private readonly DeviceHost _host = new();
@@ -100,10 +101,16 @@ public sealed class EquipmentConnectorTests : IAsyncLifetime
 
         await WaitUntil(() => _host.Dms.DmsM2MDataRepository.GetByM2MIdAsync("M2M01").Result.Any());
         var stored = (await _host.Dms.DmsM2MDataRepository.GetByM2MIdAsync("M2M01")).Single();
+        Assert.Equal(json, DecryptM2M(rsa, stored.EncryptedSessionKey, stored.Data));
+    }
+
+    /// <summary>The connector's scheme undone: RSA-OAEP-SHA256 session key, AES-CBC with the IV in front.</summary>
+    internal static string DecryptM2M(RSA rsa, string encryptedSessionKey, string data)
+    {
         using var aes = Aes.Create();
-        aes.Key = rsa.Decrypt(Convert.FromBase64String(stored.EncryptedSessionKey), RSAEncryptionPadding.OaepSHA256);
-        var data = Convert.FromBase64String(stored.Data);
-        Assert.Equal(json, Encoding.UTF8.GetString(aes.DecryptCbc(data[16..], data[..16])));
+        aes.Key = rsa.Decrypt(Convert.FromBase64String(encryptedSessionKey), RSAEncryptionPadding.OaepSHA256);
+        var bytes = Convert.FromBase64String(data);
+        return Encoding.UTF8.GetString(aes.DecryptCbc(bytes[16..], bytes[..16]));
     }
 
     [Fact]

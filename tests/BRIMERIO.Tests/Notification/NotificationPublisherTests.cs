@@ -24,6 +24,7 @@ namespace BRIMERIO.Tests.Notification;
 /// Kestrel on 127.0.0.1 with the hubs, the stores and the notification services registered as
 /// Program.cs does; /hook/{name} is the webhook receiver of the logins.
 /// </summary>
+[Collection("LiteDb")]
 public class NotificationPublisherTests : IAsyncLifetime
 {
     private readonly ConcurrentDictionary<string, ConcurrentBag<WebhookEvent>> _hooks = new();

@@ -5,7 +5,7 @@ using BRIMERIO.Core.Model;
 namespace BRIMERIO.Tests.UseCases;
 
 /// <summary>
-/// Test double of IRuntimeSettings: only the cleanup days are read by the code under test.
+/// Test double of IRuntimeSettings for the tests that wire parts as Program.cs does (cleanups, cloud, device).
 /// </summary>
 internal sealed class TestSettings : IRuntimeSettings
 {

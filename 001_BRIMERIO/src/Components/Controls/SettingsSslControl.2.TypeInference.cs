@@ -1,6 +1,7 @@
 // Written by hand: the type-inference helpers the Razor compiler generates next to a component's
 // markup. SettingsSslControl.2.razor.cs is compiled Razor output whose markup is not in the repo,
 // and it calls these two for its generic Radzen components.
+#pragma warning disable ASP0006 // the sequence numbers come from the caller, as in generated code
 namespace __Blazor.BRIMERIO.Components.Controls.SettingsSslControl
 {
     using System.Linq.Expressions;

@@ -136,7 +136,9 @@ public class SettingsSslControl : ComponentBase
         }
         catch (Exception e)
         {
-            await this._upload.ClearFiles();
+            // After the ConfigureAwait(false) above this may run off the renderer's context, so the
+            // upload is cleared through InvokeAsync, as on success.
+            await this.InvokeAsync(this._upload.ClearFiles);
             this.Logger?.LogError("Infrastructure.OnPostUploadCertAsync failed: {e}", e);
             this._error = e.Message;
         }
