@@ -73,7 +73,4 @@ public class AwnReference : IAwnReference
                 break;
         }
     }
-
-    public override string ToString() =>
-        $"{Id} order={Order} plate={LicensePlate} vin={VehicleIdentificationNumber} kba={KbaNumber} customer={CustomerNumber}";
 }

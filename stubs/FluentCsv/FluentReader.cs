@@ -1,8 +1,8 @@
 // Stand-in for the FluentCsv package (not served by the NuGet registry here): only the fluent
 // chain ConfigParser calls. It parses CSV for real: one record per non-empty line, fields split
 // at commas, double-quoted fields may hold commas and doubled quotes. Columns are picked by
-// position. A line whose columns are missing or do not convert is left out of ResultSet and
-// reported in Errors. In a typed column (As<T>()), InThisWay takes the raw string.
+// position. A line whose columns are missing or do not convert is left out of ResultSet. In a
+// typed column (As<T>()), InThisWay takes the raw string.
 using System.Globalization;
 using System.Linq.Expressions;
 using System.Reflection;
@@ -39,15 +39,9 @@ public class CsvText
     public CsvColumns<TResult> ArrayOf<TResult>() where TResult : new() => new(_text);
 }
 
-/// <summary>
-/// Errors of one line: its number (1-based) and the reason.
-/// </summary>
-public record CsvParseError(int LineNumber, string Line, string Message);
-
 public class ParseCsvResult<TResult>
 {
     public TResult[] ResultSet { get; init; } = [];
-    public CsvParseError[] Errors { get; init; } = [];
 }
 
 public class CsvColumns<TResult> where TResult : new()
@@ -76,7 +70,6 @@ public class CsvColumns<TResult> where TResult : new()
     public ParseCsvResult<TResult> GetAll()
     {
         var results = new List<TResult>();
-        var errors = new List<CsvParseError>();
         var lines = _text.Split('\n');
         for (var i = 0; i < lines.Length; i++)
         {
@@ -97,11 +90,10 @@ public class CsvColumns<TResult> where TResult : new()
             }
             catch (Exception ex) when (ex is FormatException or OverflowException or InvalidCastException or ArgumentException)
             {
-                errors.Add(new CsvParseError(i + 1, line, ex.Message));
             }
         }
 
-        return new ParseCsvResult<TResult> { ResultSet = results.ToArray(), Errors = errors.ToArray() };
+        return new ParseCsvResult<TResult> { ResultSet = results.ToArray() };
     }
 
     private static List<string> SplitFields(string line)

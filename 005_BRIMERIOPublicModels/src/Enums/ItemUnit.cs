@@ -8,11 +8,6 @@ namespace BRIMERIO.PublicModels.Enums
         Unknown,
         Liter,
         Gallon,
-        Piece,
-        /// <summary>
-        /// Same value as Unknown; callers that name the unset value Undefined read and set the same
-        /// member.
-        /// </summary>
-        Undefined = Unknown
+        Piece
     }
 }

@@ -24,7 +24,6 @@ public enum OrderState
     Aborted,
     Paused,
     ActiveTask = Active,
-    Running = Active,
     FinishedTask = Finished,
     PendingTask = Inactive,
     InterruptedTask = Paused,

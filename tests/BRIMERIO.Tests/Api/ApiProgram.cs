@@ -1,15 +1,13 @@
-using System.IdentityModel.Tokens.Jwt;
 using System.Net.Http.Headers;
-using System.Text;
 using System.Text.Json.Nodes;
 using AxoNet.AwnCore;
 using BRIMERIO.Application.PluginInterfaces.Features.WelteLin;
+using BRIMERIO.Tests.Authentication;
 using BRIMERIO.Tests.Device;
 using BRIMERIO.Tests.Host;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.IdentityModel.Tokens;
 
 namespace BRIMERIO.Tests.Api;
 
@@ -48,13 +46,7 @@ public sealed class ApiProgram : IAsyncLifetime
         Device = await LoginAsync("AWNTP00001", "WKSTAT_001");
     }
 
-    public async Task<AwnAsyncService> LoginAsync(string dId, string dLoc)
-    {
-        var service = new AwnAsyncService { Address = NetmanAddress, DId = dId, DLoc = dLoc };
-        Assert.True(await service.ConnectAsync(CancellationToken.None));
-        await service.LoginAsync(CancellationToken.None);
-        return service;
-    }
+    public Task<AwnAsyncService> LoginAsync(string dId, string dLoc) => DeviceHost.LoginAsync(NetmanAddress, dId, dLoc);
 
     public async Task<JsonNode> GetJsonAsync(string url)
     {
@@ -64,10 +56,8 @@ public sealed class ApiProgram : IAsyncLifetime
     }
 
     /// <summary>A bearer token signed with the program's configured key.</summary>
-    public static string Token(IServiceProvider services) => new JwtSecurityTokenHandler().WriteToken(new JwtSecurityToken(
-        claims: [new("unique_name", "api-test")], expires: DateTime.UtcNow.AddHours(1),
-        signingCredentials: new SigningCredentials(new SymmetricSecurityKey(Encoding.UTF8.GetBytes(
-            services.GetRequiredService<IConfiguration>()["AppSettings:Secret"]!)), SecurityAlgorithms.HmacSha256)));
+    public static string Token(IServiceProvider services) => TokenAuthenticationTests.Token(
+        services.GetRequiredService<IConfiguration>()["AppSettings:Secret"]!, DateTime.UtcNow.AddHours(1));
 
     public async Task DisposeAsync()
     {

@@ -3,7 +3,6 @@ using System.Net.Http.Json;
 using System.Security.Cryptography;
 using System.Text;
 using BRIMERIO.Tests.Device;
-using BRIMERIO.Tests.Equipment;
 
 namespace BRIMERIO.Tests.Api;
 
@@ -15,6 +14,15 @@ namespace BRIMERIO.Tests.Api;
 public class DmsApiTests(ApiProgram program)
 {
     private static StringContent Text(string text, string mediaType = "text/plain") => new(text, Encoding.UTF8, mediaType);
+
+    /// <summary>The connector's scheme undone: RSA-OAEP-SHA256 session key, AES-CBC with the IV in front.</summary>
+    private static string DecryptM2M(RSA rsa, string encryptedSessionKey, string data)
+    {
+        using var aes = Aes.Create();
+        aes.Key = rsa.Decrypt(Convert.FromBase64String(encryptedSessionKey), RSAEncryptionPadding.OaepSHA256);
+        var bytes = Convert.FromBase64String(data);
+        return Encoding.UTF8.GetString(aes.DecryptCbc(bytes[16..], bytes[..16]));
+    }
 
     [Fact]
     public async Task NetmanPrivateKey_IsMissing_ThenStoredOnce()
@@ -52,7 +60,7 @@ public class DmsApiTests(ApiProgram program)
         await DeviceHost.WaitUntil(() => client.GetAsync("dms/m2m/data/M2M01").Result.IsSuccessStatusCode);
         var plain = (await program.GetJsonAsync("dms/m2m/data/M2M01")).AsArray().Single()!;
         Assert.Equal("{\"inventory\":{\"items\":[1,2]}}",
-            EquipmentConnectorTests.DecryptM2M(rsa, (string)plain["encryptedSessionKey"]!, (string)plain["data"]!));
+            DecryptM2M(rsa, (string)plain["encryptedSessionKey"]!, (string)plain["data"]!));
 
         var encrypted = new { id = "M2M01", encryptedSessionKey = "a2V5", data = "ZGF0YQ==" };
         Assert.Equal(HttpStatusCode.BadRequest, (await client.PutAsJsonAsync("equipment/m2m/data", encrypted with { data = "" })).StatusCode);

@@ -57,7 +57,7 @@ public class TokenAuthenticationTests : IAsyncLifetime
 
     public async Task DisposeAsync() => await _app.DisposeAsync();
 
-    private static string Token(string key, DateTime expires) => new JwtSecurityTokenHandler().WriteToken(new JwtSecurityToken(
+    internal static string Token(string key, DateTime expires) => new JwtSecurityTokenHandler().WriteToken(new JwtSecurityToken(
         claims: [new("unique_name", "service1")], notBefore: expires.AddHours(-2), expires: expires,
         signingCredentials: new SigningCredentials(new SymmetricSecurityKey(Encoding.UTF8.GetBytes(key)), SecurityAlgorithms.HmacSha256)));
 

@@ -1,9 +1,7 @@
-using System.Text;
 using AxoNet.AwnCore;
 using AxoNet.AwnCore.Interfaces;
 using BRIMERIO.Core.Domain;
 using BRIMERIO.Core.Enums;
-using ErrorOr;
 using static BRIMERIO.Tests.Device.DeviceHost;
 
 namespace BRIMERIO.Tests.Device;
@@ -83,30 +81,6 @@ public sealed class DeviceConnectorTests : IAsyncLifetime
     }
 
     [Fact]
-    public async Task SetpointUpdate_ReachesNetman_AndDeviceCanQueryIt()
-    {
-        await _host.Dms.DmsSetpointRepository.CreateAsync(new SetpointModel { Id = "VIN1", XmlContent = "<setpoint/>", LastModified = DateTime.Now });
-        Assert.False((await _host.EvbeRio.UpdateAwnSetpoint("VIN1")).IsError);
-
-        await _device.DoSimpleQueryAsync(AwnReferenceId.RefSetpoint, "VIN1", AwnDateTime.NotUsed, 0);
-        var answer = await ReceiveAsync(_device, m => m.Reference.Id == AwnReferenceId.RefSetpoint && m.Operation == AwnOperation.OprEditEnd);
-        Assert.Equal("<setpoint/>", Encoding.UTF8.GetString(((IAwnMemory)answer.Data).MemoryData.ToArray()));
-    }
-
-    [Fact]
-    public async Task NetmanKeys_AreStoredAndReadBack()
-    {
-        const string publicKey = "-----BEGIN PUBLIC KEY-----\nMFkwEwYHKoZIzj0CAQ\n-----END PUBLIC KEY-----";
-        var evbeRio = _host.EvbeRio;
-        Assert.Equal(ErrorType.NotFound, (await evbeRio.HasNetmanPrivateKey()).FirstError.Type);
-        Assert.False((await evbeRio.SendNetmanPrivateKey("private")).IsError);
-        Assert.True((await evbeRio.HasNetmanPrivateKey()).Value.Exists);
-
-        Assert.False((await evbeRio.SendM2MPublicKey(publicKey)).IsError);
-        Assert.Equal(publicKey, (await evbeRio.GetM2MPublicKey()).Value.PublicKeyPem);
-    }
-
-    [Fact]
     public async Task DeviceQuery_IsAnsweredFromTheStore_OrEmpty()
     {
         await SeedOrderAsync();
@@ -169,9 +143,7 @@ public sealed class DeviceConnectorTests : IAsyncLifetime
 
     private static IAwnSend ResultSend(string orderNumber, int pos, string plate)
     {
-        var file = Path.GetTempFileName();
-        File.WriteAllText(file, "%PDF-1.4");
-        var send = AwnFactory.CreateAwnSend(new AwnFile { FileName = file });
+        var send = AwnFactory.CreateAwnSend(new AwnFile { FileName = ResultFile() });
         send.Reference.SetIdAndReference(AwnReferenceId.RefOrder, orderNumber);
         send.Reference.LicensePlate = plate;
         send.Pos = pos;

@@ -93,10 +93,16 @@ internal sealed class DeviceHost : IEventSubscriber<StateChangedEvent>, IAsyncDi
         var evbeRio = EvbeRio;
         var lpr = Lpr;
         await WaitUntil(() => evbeRio is { DmsIsConnected: true, ResultIsConnected: true, SetpointIsConnected: true } && lpr.LprIsConnected);
-        var device = new AwnAsyncService { Address = Address, DId = dId, DLoc = "WKSTAT_001" };
-        Assert.True(await device.ConnectAsync(CancellationToken.None));
-        await device.LoginAsync(CancellationToken.None);
-        return device;
+        return await LoginAsync(Address, dId, "WKSTAT_001");
+    }
+
+    /// <summary>A service of its own (a device, or another identity) logged in to the NETMAN at the address.</summary>
+    public static async Task<AwnAsyncService> LoginAsync(string address, string dId, string dLoc)
+    {
+        var service = new AwnAsyncService { Address = address, DId = dId, DLoc = dLoc };
+        Assert.True(await service.ConnectAsync(CancellationToken.None));
+        await service.LoginAsync(CancellationToken.None);
+        return service;
     }
 
     public static async Task<IAwnSend> ReceiveAsync(IAwnAsyncService device, Func<IAwnSend, bool> match)
@@ -108,6 +114,14 @@ internal sealed class DeviceHost : IEventSubscriber<StateChangedEvent>, IAsyncDi
             if (received != null && match(received))
                 return received;
         }
+    }
+
+    /// <summary>A temporary file with a PDF header, for a result to send.</summary>
+    public static string ResultFile()
+    {
+        var file = Path.GetTempFileName();
+        File.WriteAllText(file, "%PDF-1.4");
+        return file;
     }
 
     public static async Task WaitUntil(Func<bool> condition, int seconds = 10)

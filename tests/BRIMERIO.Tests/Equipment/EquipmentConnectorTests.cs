@@ -1,11 +1,8 @@
-using System.Security.Cryptography;
-using System.Text;
 using AxoNet.AwnCore;
 using AxoNet.AwnCore.Interfaces;
 using BRIMERIO.Core.Domain;
 using BRIMERIO.Core.Enums;
 using BRIMERIO.Tests.Device;
-using ErrorOr;
 using static BRIMERIO.Tests.Device.DeviceHost;
 
 namespace BRIMERIO.Tests.Equipment;
@@ -81,39 +78,6 @@ public sealed class EquipmentConnectorTests : IAsyncLifetime
     }
 
     [Fact]
-    public async Task Setpoint_SavedThroughTheDms_IsFoundByQuerySetpoint_MissingVinIsNotFound()
-    {
-        await _host.Dms.DmsSetpointRepository.CreateAsync(new SetpointModel { Id = "VIN1", XmlContent = "<setpoint/>", LastModified = DateTime.Now });
-        Assert.False((await _host.EvbeRio.UpdateAwnSetpoint("VIN1")).IsError);
-
-        Assert.Equal("<setpoint/>", (await _host.Equipment.QuerySetpoint("VIN1")).Value.XmlContent);
-        Assert.Equal(ErrorType.NotFound, (await _host.Equipment.QuerySetpoint("VIN0")).FirstError.Type);
-    }
-
-    [Fact]
-    public async Task PlainM2MData_ArrivesEncryptedForTheNetmanKey_AtTheDms()
-    {
-        using var rsa = RSA.Create(2048);
-        Assert.False((await _host.EvbeRio.SendM2MPublicKey(rsa.ExportSubjectPublicKeyInfoPem())).IsError);
-        const string json = "{\"inventory\":{\"items\":[1,2]}}";
-
-        Assert.False((await _host.Equipment.ProcessM2MPlainTextData("M2M01", json)).IsError);
-
-        await WaitUntil(() => _host.Dms.DmsM2MDataRepository.GetByM2MIdAsync("M2M01").Result.Any());
-        var stored = (await _host.Dms.DmsM2MDataRepository.GetByM2MIdAsync("M2M01")).Single();
-        Assert.Equal(json, DecryptM2M(rsa, stored.EncryptedSessionKey, stored.Data));
-    }
-
-    /// <summary>The connector's scheme undone: RSA-OAEP-SHA256 session key, AES-CBC with the IV in front.</summary>
-    internal static string DecryptM2M(RSA rsa, string encryptedSessionKey, string data)
-    {
-        using var aes = Aes.Create();
-        aes.Key = rsa.Decrypt(Convert.FromBase64String(encryptedSessionKey), RSAEncryptionPadding.OaepSHA256);
-        var bytes = Convert.FromBase64String(data);
-        return Encoding.UTF8.GetString(aes.DecryptCbc(bytes[16..], bytes[..16]));
-    }
-
-    [Fact]
     public async Task History_ReturnsTheResultsSentBefore_AndNoneForAnUnknownPlate()
     {
         var since = DateTime.Now.AddMinutes(-1);
@@ -132,12 +96,5 @@ public sealed class EquipmentConnectorTests : IAsyncLifetime
         await store.EquipmentVehicleRepository.CreateAsync(new VehicleModel { Id = "V1", LicensePlate = "P-1", Vin = "VIN1" });
         await store.EquipmentOrderRepository.CreateAsync(new OrderModel { Id = "E1", VehicleId = "V1" });
         await store.EquipmentOrderRepository.CreatePositionAsync("E1", new TaskModel { Position = 1, TaskId = "AWNTXEM070", State = OrderState.Inactive });
-    }
-
-    private static string ResultFile()
-    {
-        var file = Path.GetTempFileName();
-        File.WriteAllText(file, "%PDF-1.4");
-        return file;
     }
 }

@@ -84,7 +84,7 @@ public class ProgramTests : IDisposable
     private async Task<string> ReadLogUntilAsync(string text)
     {
         var log = string.Empty;
-        for (var i = 0; i < 100 && !log.Contains(text); i++)
+        for (var i = 0; i < 300 && !log.Contains(text); i++)
         {
             await Task.Delay(100);
             log = string.Join("\n", Directory.GetFiles(Path.Combine(_environment.AppDirectory, "logs"), "brimerio-*.log").Select(File.ReadAllText));

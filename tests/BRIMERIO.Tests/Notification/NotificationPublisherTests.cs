@@ -7,6 +7,7 @@ using BRIMERIO.Plugins.Repository.Dms.LiteDb;
 using BRIMERIO.Plugins.Repository.Equipment.LiteDb;
 using BRIMERIO.PublicModels.Enums;
 using BRIMERIO.PublicModels.Notification;
+using BRIMERIO.Tests.Device;
 using BRIMERIO.Tests.Repositories;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
@@ -92,10 +93,7 @@ public class NotificationPublisherTests : IAsyncLifetime
         Queue.Enqueue(Event(7));
 
         Assert.Equal(7, (await received.Task.WaitAsync(TimeSpan.FromSeconds(10))).EventId);
-        for (var i = 0; i < 100 && !_hooks.ContainsKey("enabled"); i++)
-        {
-            await Task.Delay(100);
-        }
+        await DeviceHost.WaitUntil(() => _hooks.ContainsKey("enabled"));
 
         var webhookEvent = Assert.Single(_hooks["enabled"]);
         Assert.Equal((7, 2, "A7"), (webhookEvent.EventId, webhookEvent.Attempt, webhookEvent.ChangeId));

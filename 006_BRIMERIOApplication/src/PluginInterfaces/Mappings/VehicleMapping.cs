@@ -38,7 +38,7 @@ public static class VehicleMapping
         Mileage = d.Mileage ?? string.Empty,
         LastVisitDate = d.LastVisitDate,
         Volume = d.Volume,
-        Power = d.Power,
+        Power = d.Power, 
         Fuel = (CoreEnums.Fuel?)d.Fuel ?? default,
         HasCatalyst = d.HasCatalyst,
         HasTurboCharger = d.HasTurboCharger,

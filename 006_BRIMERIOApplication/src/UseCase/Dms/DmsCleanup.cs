@@ -1,8 +1,6 @@
 using Microsoft.Extensions.Logging;
 using BRIMERIO.Application.Interfaces.Platform;
-using BRIMERIO.Application.PluginInterfaces.Repository;
 using BRIMERIO.Application.PluginInterfaces.Repository.Dms;
-using BRIMERIO.Core.Domain;
 
 namespace BRIMERIO.Application.UseCase.Dms;
 
@@ -32,8 +30,8 @@ public class DmsCleanup
         var ordersCutoff = now.AddDays(-_settings.CleanupDaysOrders);
         var resultsCutoff = now.AddDays(-_settings.CleanupDaysResults);
 
-        var orders = await DeleteOlderThan(_dmsRepository.DmsOrderRepository, ordersCutoff)
-                     + await DeleteOlderThan(_dmsRepository.DmsUnknownOrderRepository, ordersCutoff);
+        var orders = await OrderCleanup.DeleteOlderThan(_dmsRepository.DmsOrderRepository, ordersCutoff)
+                     + await OrderCleanup.DeleteOlderThan(_dmsRepository.DmsUnknownOrderRepository, ordersCutoff);
 
         var results = 0;
         foreach (var unassigned in await _dmsRepository.DmsResultRepository.GetAsync())
@@ -74,19 +72,5 @@ public class DmsCleanup
 
         _logger.LogInformation("DMS cleanup removed {orders} orders, {results} unassigned results, {files} result files, {m2m} M2M records",
             orders, results, files, m2m);
-    }
-
-    private static async Task<int> DeleteOlderThan(IGenericRepository<OrderModel> repository, DateTime cutoff)
-    {
-        var deleted = 0;
-        foreach (var order in (await repository.GetAsync()).Where(x => x.LastModified < cutoff).ToList())
-        {
-            if (!(await repository.DeleteByIdAsync(order.Id)).IsError)
-            {
-                deleted++;
-            }
-        }
-
-        return deleted;
     }
 }

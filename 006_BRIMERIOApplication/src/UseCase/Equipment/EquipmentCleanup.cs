@@ -28,15 +28,7 @@ public class EquipmentCleanup
         var now = DateTime.Now;
         var ordersCutoff = now.AddDays(-_settings.CleanupDaysOrders);
 
-        var orders = 0;
-        var repository = _equipmentRepository.EquipmentOrderRepository;
-        foreach (var order in (await repository.GetAsync()).Where(x => x.LastModified < ordersCutoff).ToList())
-        {
-            if (!(await repository.DeleteByIdAsync(order.Id)).IsError)
-            {
-                orders++;
-            }
-        }
+        var orders = await OrderCleanup.DeleteOlderThan(_equipmentRepository.EquipmentOrderRepository, ordersCutoff);
 
         var files = ResultFileCleanup.DeleteOlderThan(_platform.ResultsDirectoryEquipment, now.AddDays(-_settings.CleanupDaysResults), _logger);
 

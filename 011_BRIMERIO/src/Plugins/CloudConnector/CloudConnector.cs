@@ -1,6 +1,5 @@
 using System.Net.Http.Headers;
 using System.Text;
-using System.Text.Json;
 using ErrorOr;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;
@@ -10,6 +9,7 @@ using BRIMERIO.Application.PluginInterfaces.Features.Cloud;
 using BRIMERIO.Application.PluginInterfaces.Features.WelteLin;
 using BRIMERIO.Application.PluginInterfaces.Repository.Dms;
 using BRIMERIO.Application.PluginInterfaces.Repository.Equipment;
+using BRIMERIO.Application.ReaderWriter;
 using BRIMERIO.Core.Enums;
 using BRIMERIO.Core.Model;
 
@@ -137,8 +137,7 @@ public class CloudConnector : ICloudConnector, ICloudExport
 
     public async Task SaveSettings()
     {
-        await File.WriteAllTextAsync(_platform.SettingsFile,
-            JsonSerializer.Serialize(_settings, _settings.GetType(), new JsonSerializerOptions(JsonSerializerDefaults.Web) { WriteIndented = true }));
+        await JsonWriter<IRuntimeSettings>.WriteToFileCamelCaseAsync(_settings, _platform.SettingsFile);
     }
 
     public void Close()

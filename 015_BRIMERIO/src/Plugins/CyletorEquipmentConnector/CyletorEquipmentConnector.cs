@@ -41,8 +41,6 @@ public partial class CyletorEquipmentConnector : ICyletorEquipmentConnector
     private bool _setpointIsConnected;
     private CancellationTokenSource? _lifeTimeTokenSource;
     private Task _loops = Task.CompletedTask;
-    private CancellationTokenSource _orderShortTimeTokenSource;
-    private CancellationTokenSource _setpointShortTimeTokenSource;
 
     public CyletorEquipmentConnector(ILogger<CyletorEquipmentConnector> logger, ITrackingContainer trackingContainer,
         IEquipmentRepository equipmentRepository, IServiceFactory serviceFactory, ICloudExport cloudExport,
@@ -59,8 +57,6 @@ public partial class CyletorEquipmentConnector : ICyletorEquipmentConnector
         cloudExport.RegisterEquipmentConnector(this);
         _eventAggregator = eventAggregator;
         _waiter = new AsyncAutoResetEvent(false);
-        _orderShortTimeTokenSource = new(WaitForEchoMilliSeconds);
-        _setpointShortTimeTokenSource = new(WaitForEchoMilliSeconds);
         _trackingContainer = trackingContainer;
         _echo = AwnFactory.CreateAwnSend();
         _echo.Reference.Id = AwnReferenceId.RefEcho;
@@ -203,43 +199,51 @@ public partial class CyletorEquipmentConnector : ICyletorEquipmentConnector
         _logger.LogDebug("Equipment API is enabled, starting connection to WelteLin");
         _lifeTimeTokenSource = new CancellationTokenSource();
         _loops = Task.WhenAll(
-            Task.Run(() => OrderTask(_orderService, _lifeTimeTokenSource.Token)),
-            Task.Run(() => SetpointTask(_setpointService, _lifeTimeTokenSource.Token)));
+            Task.Run(() => ServiceTask(_orderService, "order", OrderServiceReceived,
+                () => EquipmentIsConnected, value => EquipmentIsConnected = value, _lifeTimeTokenSource.Token)),
+            Task.Run(() => ServiceTask(_setpointService, "setpoint", SetpointServiceReceived,
+                () => SetpointIsConnected, value => SetpointIsConnected = value, _lifeTimeTokenSource.Token)));
         _logger.LogDebug("Connection to WelteLin initialized");
     }
 
-    private async Task OrderTask(IAwnAsyncService orderService, CancellationToken liveTimeToken)
+    /// <summary>
+    /// Keeps one service connected until the lifetime ends: connect, login, receive (an echo after
+    /// two minutes without a message), and after a lost link a new try twenty seconds later.
+    /// </summary>
+    private async Task ServiceTask(IAwnAsyncService service, string name, Func<IAwnSend, Task> serviceReceived,
+        Func<bool> isConnected, Action<bool> setConnected, CancellationToken liveTimeToken)
     {
+        var shortTimeTokenSource = new CancellationTokenSource(WaitForEchoMilliSeconds);
         while (!liveTimeToken.IsCancellationRequested)
         {
             int sleepSeconds = 0;
             try
             {
-                _logger.LogTrace("Starting to connect equipment order service to NETMAN on {NetmanAddress}", orderService.Address);
-                var equipmentConnected = await orderService.ConnectAsync(liveTimeToken);
-                if (equipmentConnected)
+                _logger.LogTrace("Starting to connect equipment {service} service to NETMAN on {NetmanAddress}", name, service.Address);
+                var connected = await service.ConnectAsync(liveTimeToken);
+                if (connected)
                 {
-                    _logger.LogDebug("Equipment order service connected to NETMAN on {NetmanAddress}", orderService.Address);
-                    await orderService.LoginAsync(liveTimeToken);
-                    EquipmentIsConnected = true;
+                    _logger.LogDebug("Equipment {service} service connected to NETMAN on {NetmanAddress}", name, service.Address);
+                    await service.LoginAsync(liveTimeToken);
+                    setConnected(true);
 
                     while (!liveTimeToken.IsCancellationRequested)
                     {
                         try
                         {
-                            var received = await orderService.ReceiveAsync(true, _orderShortTimeTokenSource.Token);
+                            var received = await service.ReceiveAsync(true, shortTimeTokenSource.Token);
                             if (received != null)
                             {
-                                await OrderServiceReceived(received);
+                                await serviceReceived(received);
                             }
                         }
                         catch (OperationCanceledException)
                         {
-                            if (_orderShortTimeTokenSource.IsCancellationRequested)
+                            if (shortTimeTokenSource.IsCancellationRequested)
                             {
-                                _orderShortTimeTokenSource = new(WaitForEchoMilliSeconds);
+                                shortTimeTokenSource = new(WaitForEchoMilliSeconds);
                                 _logger.LogDebug("ECHO");
-                                await orderService.SendAsync(_echo, liveTimeToken);
+                                await service.SendAsync(_echo, liveTimeToken);
                             }
                             else
                             {
@@ -249,12 +253,12 @@ public partial class CyletorEquipmentConnector : ICyletorEquipmentConnector
                     }
                 }
 
-                if (EquipmentIsConnected)
+                if (isConnected())
                 {
-                    await orderService.LogoutAsync(CancellationToken.None);
-                    await orderService.DisconnectAsync(CancellationToken.None);
-                    _logger.LogInformation("Equipment order service disconnected from NETMAN (1)");
-                    EquipmentIsConnected = false;
+                    await service.LogoutAsync(CancellationToken.None);
+                    await service.DisconnectAsync(CancellationToken.None);
+                    _logger.LogInformation("Equipment {service} service disconnected from NETMAN (1)", name);
+                    setConnected(false);
                 }
             }
             catch (AwnNotConnectedException)
@@ -263,95 +267,20 @@ public partial class CyletorEquipmentConnector : ICyletorEquipmentConnector
             }
             catch (OperationCanceledException ex)
             {
-                EquipmentIsConnected = false;
+                setConnected(false);
                 _logger.LogInformation("stopped: {oce}", ex.Message);
             }
             catch (Exception ex)
             {
-                EquipmentIsConnected = false;
+                setConnected(false);
                 _logger.LogError("failed: {ex}", ex.ToString());
             }
 
-            if (sleepSeconds == 1 && EquipmentIsConnected)
+            if (sleepSeconds == 1 && isConnected())
             {
-                await orderService.DisconnectAsync(CancellationToken.None);
-                _logger.LogInformation("Equipment order service disconnected from NETMAN (2)");
-                EquipmentIsConnected = false;
-            }
-
-            await Task.Delay(WaitForReconnectMilliSeconds, liveTimeToken);
-        }
-    }
-
-    private async Task SetpointTask(IAwnAsyncService setpointService, CancellationToken liveTimeToken)
-    {
-        while (!liveTimeToken.IsCancellationRequested)
-        {
-            int sleepSeconds = 0;
-            try
-            {
-                _logger.LogTrace("Starting to connect equipment setpoint service to NETMAN on {NetmanAddress}", setpointService.Address);
-                var setpointConnected = await setpointService.ConnectAsync(liveTimeToken);
-                if (setpointConnected)
-                {
-                    _logger.LogDebug("Equipment setpoint service connected to NETMAN on {NetmanAddress}", setpointService.Address);
-                    await setpointService.LoginAsync(liveTimeToken);
-                    SetpointIsConnected = true;
-
-                    while (!liveTimeToken.IsCancellationRequested)
-                    {
-                        try
-                        {
-                            var received = await setpointService.ReceiveAsync(true, _setpointShortTimeTokenSource.Token);
-                            if (received != null)
-                            {
-                                await SetpointServiceReceived(received);
-                            }
-                        }
-                        catch (OperationCanceledException)
-                        {
-                            if (_setpointShortTimeTokenSource.IsCancellationRequested)
-                            {
-                                _setpointShortTimeTokenSource = new(WaitForEchoMilliSeconds);
-                                _logger.LogDebug("ECHO");
-                                await setpointService.SendAsync(_echo, liveTimeToken);
-                            }
-                            else
-                            {
-                                throw;
-                            }
-                        }
-                    }
-                }
-
-                if (SetpointIsConnected)
-                {
-                    await setpointService.LogoutAsync(CancellationToken.None);
-                    await setpointService.DisconnectAsync(CancellationToken.None);
-                    _logger.LogInformation("Equipment setpoint service disconnected from NETMAN (1)");
-                    SetpointIsConnected = false;
-                }
-            }
-            catch (AwnNotConnectedException)
-            {
-                sleepSeconds = 1;
-            }
-            catch (OperationCanceledException ex)
-            {
-                SetpointIsConnected = false;
-                _logger.LogInformation("stopped: {oce}", ex.Message);
-            }
-            catch (Exception ex)
-            {
-                SetpointIsConnected = false;
-                _logger.LogError("failed: {ex}", ex.ToString());
-            }
-
-            if (sleepSeconds == 1 && SetpointIsConnected)
-            {
-                await setpointService.DisconnectAsync(CancellationToken.None);
-                _logger.LogInformation("Equipment setpoint service disconnected from NETMAN (2)");
-                SetpointIsConnected = false;
+                await service.DisconnectAsync(CancellationToken.None);
+                _logger.LogInformation("Equipment {service} service disconnected from NETMAN (2)", name);
+                setConnected(false);
             }
 
             await Task.Delay(WaitForReconnectMilliSeconds, liveTimeToken);
