@@ -55,6 +55,10 @@ public class AwnReference : IAwnReference
     public string CustomerNumber { get; set; } = string.Empty;
     public string? M2mProductId { get; set; }
 
+    /// <summary>The reference id and the order and vehicle fields it carries, in one line for the logs.</summary>
+    public override string ToString() =>
+        $"{Id} order '{Order}', plate '{LicensePlate}', VIN '{VehicleIdentificationNumber}', KBA '{KbaNumber}', customer '{CustomerNumber}'";
+
     /// <summary>Sets the id and the key field that goes with it: the order number for orders, the
     /// licence plate for vehicles and attributes, the VIN for setpoints, else the order field.</summary>
     public void SetIdAndReference(AwnReferenceId id, string reference)

@@ -23,7 +23,9 @@ public static class Program
 /// Builds the stand-in. Settings (command line or appsettings, section CloudServer): User and
 /// Password (Basic credentials the brimerio/* data routes and the user checks require; none set =
 /// any accepted), Mode (CloudMode, default CloudDms), Data (CloudData, default All), Tasks
-/// (comma list) and DeviceLocation for the device info.
+/// (comma list) and DeviceLocation for the device info, UpdateVersion and UpdateDownloadUrl for
+/// the update info (default: the version the stand-in is built with, so a build of the same
+/// sources is up to date).
 /// </summary>
 public static class CloudServerApp
 {
@@ -119,6 +121,13 @@ public static class CloudServerApp
             return Results.Json(answers.OfType<CloudEventResponse>(), Options);
         });
         app.MapGet("/devices", () => devices.Count);
+
+        // Update server: the newest release the status page compares the running version with.
+        app.MapGet("/netman++/netmanplusplus-update-info.json", (HttpRequest request) => Results.Json(new
+        {
+            Version = config["UpdateVersion"] ?? typeof(CloudMode).Assembly.GetName().Version!.ToString(),
+            DownloadUrl = config["UpdateDownloadUrl"] ?? $"{request.Scheme}://{request.Host}/download"
+        }, Options));
 
         // In-memory data of the cloud: PUT stores (a multipart result as its request and its file),
         // GET returns an item or the items one level below, DELETE removes an item and what is below it.

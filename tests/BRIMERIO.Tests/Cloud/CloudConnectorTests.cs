@@ -11,6 +11,7 @@ using BRIMERIO.Plugins.Repository.Equipment.LiteDb;
 using BRIMERIO.PublicModels.Cloud.Request;
 using BRIMERIO.PublicModels.Enums;
 using BRIMERIO.PublicModels.Notification;
+using BRIMERIO.Tests.Device;
 using BRIMERIO.Tests.Repositories;
 using BRIMERIO.Tests.UseCases;
 using CloudServer;
@@ -70,6 +71,19 @@ public sealed class CloudConnectorTests : IAsyncLifetime
 
         var owner = await PollAsync(() => _cloud.GetAsync("brimerio/owners/O1"), r => r.IsSuccessStatusCode);
         Assert.Contains("Doe", await owner.Content.ReadAsStringAsync());
+    }
+
+    [Fact]
+    public async Task ResultsOfOneDevice_AreStoredUnderTheirOwnIds()
+    {
+        var export = _provider.GetRequiredService<ICloudExport>();
+        foreach (var resultId in new[] { "R1", "R2" })
+            export.EnqueueDmsPut(new CloudPutAction(new CloudResultRequest { Id = "AWNTP00001", ResultId = resultId }, DeviceHost.ResultFile()));
+
+        // the queue is worked in order: once R2 is there, R1 is too
+        await PollAsync(() => _cloud.GetAsync("brimerio/results/R2"), r => r.IsSuccessStatusCode);
+        var results = await _cloud.GetFromJsonAsync<List<CloudResultRequest>>("brimerio/results");
+        Assert.Equal(["R1", "R2"], results!.Select(r => r.ResultId));
     }
 
     [Fact]

@@ -47,6 +47,8 @@ public class ProgramTests : IDisposable
         {
             using var response = await factory.CreateClient().GetAsync("/api-docs");
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            // a stop before the background service runs would skip its shutdown handler
+            Assert.Contains("BrimerioService is now running in background.", await ReadLogUntilAsync("BrimerioService is now running in background."));
 
             // stopped as Ctrl+C stops it; Main logs its last line once the host has stopped
             factory.Services.GetRequiredService<IHostApplicationLifetime>().StopApplication();

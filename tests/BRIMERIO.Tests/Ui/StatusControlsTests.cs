@@ -11,8 +11,11 @@ using BRIMERIO.Helper;
 using BRIMERIO.Plugins.Repository.Dms.LiteDb;
 using BRIMERIO.Plugins.Repository.Equipment.LiteDb;
 using BRIMERIO.Resources;
+using BRIMERIO.Tests.Cloud;
 using BRIMERIO.Tests.Device;
 using BRIMERIO.Tests.Repositories;
+using BRIMERIO.Tests.UseCases;
+using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using MvvmGen.Events;
 
@@ -58,8 +61,12 @@ public class StatusControlsTests
     public async Task InformationControl_ShowsVersionAndState_AndFollowsStateChangedEvents()
     {
         await using var host = new DeviceHost();
+        await using var updateServer = await CloudConnectorTests.StartCloudAsync("--CloudServer:UpdateVersion", "1.3", "--CloudServer:UpdateDownloadUrl", "http://updates/1.3.zip");
         using var ui = UiContext.Create();
         ui.Services.AddFallbackServiceProvider(host.Services);
+        ui.Services.AddSingleton<IRuntimeSettings>(new TestSettings { Version = "1.2.0.0" });
+        ui.Services.AddSingleton<IConfiguration>(new ConfigurationBuilder()
+            .AddInMemoryCollection(new Dictionary<string, string?> { ["UpdateServer:Url"] = CloudConnectorTests.Address(updateServer) }).Build());
         ui.Services.AddSingleton<ICertificateHelper>(ActivatorUtilities.CreateInstance<CertificateHelper>(host.Services));
         var evbeRio = host.EvbeRio;
         var equipment = host.Equipment;
@@ -67,9 +74,9 @@ public class StatusControlsTests
 
         var status = ui.Render<StatusInformationControl>();
         status.WaitForAssertion(() => Assert.Contains($"<b>{CommonResources.Connected}</b>", status.Markup), TimeSpan.FromSeconds(30));
-        // the version of the settings, and the update server (not reachable here) named as such
-        Assert.Contains($"{CommonResources.RunningVersion} <b>test</b>", status.Markup);
-        Assert.Contains(CommonResources.CantAccessUpdateServer, status.Markup);
+        // the version of the settings, and the newer release the update server offers
+        Assert.Contains($"{CommonResources.RunningVersion} <b>1.2.0.0</b>", status.Markup);
+        Assert.Contains($"<a href=\"http://updates/1.3.zip\" target=\"_blank\">{CommonResources.UpdateAvailable} 1.3</a>", status.Markup);
 
         AwnNetman.SetDown(host.Address, true);
         try

@@ -21,5 +21,5 @@ internal sealed class TestSettings : IRuntimeSettings
     public string SelectedCertificateThumbprint { get; set; } = "";
     public bool SslEnabled { get; set; }
     public bool SwaggerUiEnabled { get; set; }
-    public string Version => "test";
+    public string Version { get; init; } = "test";
 }

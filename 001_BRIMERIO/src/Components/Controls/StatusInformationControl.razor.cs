@@ -40,6 +40,9 @@ public partial class StatusInformationControl : IDisposable, IEventSubscriber<St
     private IRuntimeSettings Settings { get; set; } = null!;
 
     [Inject]
+    private IConfiguration Configuration { get; set; } = null!;
+
+    [Inject]
     private ILogger<StatusInformationControl> Logger { get; set; } = null!;
 
     [Inject]
@@ -141,7 +144,7 @@ public partial class StatusInformationControl : IDisposable, IEventSubscriber<St
         try
         {
             using var http = new HttpClient();
-            http.BaseAddress = new Uri("https://download.updates.example/");
+            http.BaseAddress = new Uri(Configuration["UpdateServer:Url"] ?? string.Empty);
             var updateInfo = await http.GetFromJsonAsync<UpdateInfoModel>("netman++/netmanplusplus-update-info.json");
             _state.SetUpdateInfo(updateInfo);
         }

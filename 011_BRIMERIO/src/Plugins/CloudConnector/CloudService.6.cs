@@ -163,7 +163,7 @@ public partial class CloudService : ICloudService, ICloudExport, IDisposable
             CloudVehicleRequest r => $"brimerio/vehicles/{r.Id}",
             CloudOrderRequest r => $"brimerio/orders/{r.Id}",
             CloudTaskRequest r => $"brimerio/orders/{action.OrderNumber}/positions/{r.Position}",
-            CloudResultRequest r => $"brimerio/results/{r.Id}",
+            CloudResultRequest r => $"brimerio/results/{r.ResultId}",
             CloudUnassignedResultRequest r => $"brimerio/unassignedresults/{r.Id}",
             CloudM2MDataRequest r => $"{M2MDataPath}{r.Id}",
             var r => $"brimerio/{r.GetType().Name}/{r.Id}"
