@@ -1,5 +1,7 @@
+using AxoNet.AwnCore;
 using AxoNet.AwnCore.Interfaces;
 using BRIMERIO.Application.Extensions;
+using BRIMERIO.Core.Enums;
 
 namespace BRIMERIO.Application.TrackingModel;
 
@@ -18,7 +20,12 @@ public partial class TrackingTaskModel
         RealOperator = order.OrderRealWorker;
         RealOperatorCode = order.OrderRealWorkerCode;
         RealWorkGroup = order.OrderRealGroup;
-        State = order.OrderState.ToOrderState();
+        // the DMS sends its positions without a device state (Undefined): the state stays
+        if (order.OrderState != AwnOrderState.Undefined)
+        {
+            State = order.OrderState.ToOrderState();
+        }
+
         Comment = order.OrderComment;
         ItemNumber = order.ItemNumber;
         ItemUnit = order.AmountUnit.ToItemUnit();
@@ -31,5 +38,26 @@ public partial class TrackingTaskModel
         GeneralUserId = order.GeneralUserId;
         ExpertiseNumber = order.ExpertiseNumber;
         ExpertsName = order.MotorVehicleExpert;
+    }
+
+    /// <summary>
+    /// A position given back: the real values are cleared, the task is inactive again and gets its
+    /// original task id back.
+    /// </summary>
+    public void Reset()
+    {
+        RealStartTime = new DateTime(1111, 11, 11, 11, 11, 11);
+        RealEndTime = new DateTime(1111, 11, 11, 11, 11, 11);
+        RealLocation = string.Empty;
+        RealOperator = string.Empty;
+        RealOperatorCode = string.Empty;
+        RealWorkGroup = string.Empty;
+        ActualAmount = 0.0;
+        State = OrderState.Inactive;
+
+        if (!string.IsNullOrEmpty(OriginalTaskId))
+        {
+            TaskId = OriginalTaskId;
+        }
     }
 }

@@ -135,9 +135,11 @@ public sealed class CloudConnectorTests : IAsyncLifetime
     /// <summary>
     /// Pushes the event until the connected device has answered it.
     /// </summary>
-    private async Task<CloudEventResponse> PushAsync(CloudAction action, string changeId)
+    private Task<CloudEventResponse> PushAsync(CloudAction action, string changeId) => PushAsync(_cloud, action, changeId);
+
+    internal static async Task<CloudEventResponse> PushAsync(HttpClient cloud, CloudAction action, string changeId)
     {
-        var answers = await PollAsync(async () => await (await _cloud.PostAsJsonAsync("push", new { action, changeId }))
+        var answers = await PollAsync(async () => await (await cloud.PostAsJsonAsync("push", new { action, changeId }))
             .Content.ReadFromJsonAsync<List<CloudEventResponse>>(), a => a!.Count > 0);
         return answers!.Single();
     }

@@ -1,8 +1,12 @@
 using AxoNet.AwnCore;
 using AxoNet.AwnCore.Interfaces;
+using BRIMERIO.Application.Interfaces.Infrastructure;
 using BRIMERIO.Core.Domain;
 using BRIMERIO.Core.Enums;
+using EventAction = BRIMERIO.PublicModels.Enums.EventAction;
+using BRIMERIO.PublicModels.Notification;
 using BRIMERIO.Tests.Device;
+using Microsoft.Extensions.DependencyInjection;
 using static BRIMERIO.Tests.Device.DeviceHost;
 
 namespace BRIMERIO.Tests.Equipment;
@@ -61,6 +65,53 @@ public sealed class EquipmentConnectorTests : IAsyncLifetime
             Assert.Equal((sent, "P-1"), (((IAwnOrder)message.Data).OrderState, message.Reference.LicensePlate));
     }
 
+    [Theory]
+    [InlineData(OrderState.Active, EventAction.ResetOrder, OrderState.Inactive)]
+    [InlineData(OrderState.Inactive, EventAction.DeleteTask, OrderState.Deleted)]
+    public async Task OrderDelete_FromNetman_ResetsAnActivePosition_AndRemovesAnyOther(OrderState state, EventAction action, OrderState tracked)
+    {
+        await SeedEquipmentAsync();
+        var orders = _host.EquipmentStore.EquipmentOrderRepository;
+        var task = (await orders.GetPositionAsync("E1", 1)).Value;
+        task.State = state;
+        task.RealLocation = "WKSTAT_001";
+        await orders.UpdatePositionAsync("E1", task);
+        var delete = AwnFactory.CreateAwnSend(AwnFactory.CreateAwnOrder());
+        delete.Reference.SetIdAndReference(AwnReferenceId.RefOrder, "E1");
+        delete.Pos = 1;
+        delete.Operation = AwnOperation.OprDelete;
+
+        await _device.SendAsync(delete, CancellationToken.None);
+
+        var trackingEvent = NextEquipmentEvent();
+        Assert.Equal(("E1/1", action, tracked.ToString()), (trackingEvent.ChangeId, trackingEvent.Action, trackingEvent.Changes["State"]));
+        var stored = await orders.GetPositionAsync("E1", 1);
+        Assert.Equal(state == OrderState.Active ? "" : null, stored.IsError ? null : stored.Value.RealLocation);
+    }
+
+    [Fact]
+    public async Task VehicleUpdate_FromNetman_ChangesAKnownVehicle_AndNoUnknownOne()
+    {
+        var vehicles = _host.EquipmentStore.EquipmentVehicleRepository;
+        await vehicles.CreateAsync(new VehicleModel { Id = "VIN2", LicensePlate = "P-2", Vin = "VIN2" });
+        foreach (var (vin, plate) in new[] { ("VIN9", "P-9"), ("VIN2", "P-2") })
+        {
+            var vehicle = AwnFactory.CreateAwnVehicle();
+            vehicle.IdentificationNumber = vin;
+            vehicle.LicensePlate = plate;
+            vehicle.Mileage = "4321";
+            var send = AwnFactory.CreateAwnSend(vehicle);
+            send.Reference.SetIdAndReference(AwnReferenceId.RefVehicleId, plate);
+            send.Operation = AwnOperation.OprUpdate;
+            await _device.SendAsync(send, CancellationToken.None);
+        }
+
+        var trackingEvent = NextEquipmentEvent();
+        Assert.Equal(("VIN2", EventAction.UpdateVehicle, "4321"), (trackingEvent.ChangeId, trackingEvent.Action, trackingEvent.Changes["Mileage"]));
+        Assert.Equal("4321", (await vehicles.GetByIdAsync("VIN2")).Value.Mileage);
+        Assert.False(await vehicles.ExistsAsync("VIN9"));
+    }
+
     [Fact]
     public async Task Result_SentByTheEquipment_IsStoredByTheDmsOnItsPosition()
     {
@@ -88,6 +139,12 @@ public sealed class EquipmentConnectorTests : IAsyncLifetime
         var all = Assert.Single((await _host.History.SendAwnAllResultQuery("AWNTXEM070", since)).Value);
         Assert.Equal(("P-7", "VIN7"), (all.LicensePlate, all.Vin));
         Assert.Empty((await _host.History.SendAwnResultQuery("P-0", string.Empty, string.Empty, since)).Value);
+    }
+
+    private SignalREvent NextEquipmentEvent()
+    {
+        using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(10));
+        return _host.Services.GetRequiredService<ITrackingContainer>().EquipmentTrackingQueue.Dequeue(timeout.Token);
     }
 
     private async Task SeedEquipmentAsync()

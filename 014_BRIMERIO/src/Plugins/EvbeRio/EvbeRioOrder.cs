@@ -200,21 +200,7 @@ public partial class EvbeRio
             {
                 _logger.LogDebug("Position is active, reset possible");
                 tracker.StartTracking();
-
-                trackingTaskModel.RealStartTime = new DateTime(1111, 11, 11, 11, 11, 11);
-                trackingTaskModel.RealEndTime = new DateTime(1111, 11, 11, 11, 11, 11);
-                trackingTaskModel.RealLocation = string.Empty;
-                trackingTaskModel.RealOperator = string.Empty;
-                trackingTaskModel.RealOperatorCode = string.Empty;
-                trackingTaskModel.RealWorkGroup = string.Empty;
-                trackingTaskModel.ActualAmount = 0.0;
-                trackingTaskModel.State = OrderState.Inactive;
-
-                if (!string.IsNullOrEmpty(trackingTaskModel.OriginalTaskId))
-                {
-                    trackingTaskModel.TaskId = trackingTaskModel.OriginalTaskId;
-                }
-
+                trackingTaskModel.Reset();
                 tracker.StopTracking();
 
                 var orderModel = await _dmsRepository.DmsOrderRepository.GetByIdAsync(orderNumber);

@@ -153,6 +153,14 @@ public partial class CyletorEquipmentConnector : ICyletorEquipmentConnector
                 await HandleConfigFromAwn(received);
                 break;
 
+            case AwnReferenceId.RefOrder:
+                await HandleOrderFromAwn(received);
+                break;
+
+            case AwnReferenceId.RefVehicleId:
+                await HandleVehicleFromAwn(received);
+                break;
+
             default:
                 _logger.LogDebug("Equipment order service received {ref}/{pos}, operation {op} from {did}/{dloc}",
                     received.Reference.ToString(), received.Pos, received.Operation, received.Header.DId, received.Header.DLoc);
