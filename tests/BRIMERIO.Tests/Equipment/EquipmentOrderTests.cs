@@ -32,7 +32,7 @@ public sealed class EquipmentOrderTests : IDisposable
     public void Dispose() => _environment.Dispose();
 
     [Fact]
-    public async Task OrderFromNetman_IsKeptForTheEquipment_SoTheCloudStartsAndFinishesItOnTheDevice()
+    public async Task OrderFromNetman_IsKeptForTheEquipment_SoTheCloudStartsFinishesAndRefreshesIt()
     {
         await using var server = await StartCloudAsync("--CloudServer:Mode", nameof(CloudMode.CloudEquipment));
         using var cloud = new HttpClient { BaseAddress = new Uri(Address(server)) };
@@ -78,6 +78,11 @@ public sealed class EquipmentOrderTests : IDisposable
         Assert.Equal(Core.Enums.OrderState.Finished, (await orders.GetPositionAsync("ORD", 1)).Value.State);
         await DeviceHost.WaitUntil(() => events.Any(e => e is { ChangeId: "ORD", Action: EventAction.CreateTask })
             && events.Any(e => e is { ChangeId: "V1", Action: EventAction.CreateVehicle }));
+
+        // the cloud asks for the equipment's data again
+        await cloud.DeleteAsync("brimerio/orders/ORD");
+        Assert.Equal(200, (await PushAsync(cloud, CloudAction.RefreshOrderData, "*")).Status);
+        Assert.Equal("V1", (await cloud.GetFromJsonAsync<CloudOrderResponse>("brimerio/orders/ORD"))!.VehicleId);
         await device.DisconnectAsync();
     }
 }
