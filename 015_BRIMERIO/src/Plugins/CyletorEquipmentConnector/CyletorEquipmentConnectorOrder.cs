@@ -165,7 +165,7 @@ public partial class CyletorEquipmentConnector
     }
 
     /// <summary>
-    /// Applies the change under the tracker; when it changed something, the record is created or
+    /// Applies the change under the tracker; a new record, or one the change changed, is created or
     /// updated and the tracker's event queued for the equipment clients.
     /// </summary>
     private async Task StoreTracked<T>(IGenericRepository<T> repository, T entity, bool isNew, TrackerBase tracker, Action change)
@@ -174,7 +174,7 @@ public partial class CyletorEquipmentConnector
         tracker.StartTracking();
         change();
         tracker.StopTracking();
-        if (tracker.SignalREvent.Changes.Count == 0)
+        if (!isNew && tracker.SignalREvent.Changes.Count == 0)
         {
             return;
         }
