@@ -99,6 +99,8 @@ public partial class CyletorEquipmentConnector : ICyletorEquipmentConnector
 
         _orderService.DisconnectAsync();
         _setpointService.DisconnectAsync();
+        // a message in hand is finished before the stores close
+        Task.WaitAny([_loops], TimeSpan.FromSeconds(10));
     }
 
     /// <summary>
