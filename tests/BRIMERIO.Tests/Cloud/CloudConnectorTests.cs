@@ -71,6 +71,13 @@ public sealed class CloudConnectorTests : IAsyncLifetime
 
         var owner = await PollAsync(() => _cloud.GetAsync("brimerio/owners/O1"), r => r.IsSuccessStatusCode);
         Assert.Contains("Doe", await owner.Content.ReadAsStringAsync());
+
+        // a position as the program writes it (enums by name) is read back on the cloud's event
+        _provider.GetRequiredService<ICloudExport>().EnqueueDmsPut(new CloudPutAction(new CloudOrderRequest { Id = "ORD", VehicleId = "V1" }));
+        _provider.GetRequiredService<ICloudExport>().EnqueueDmsPut(new CloudPutAction(new CloudTaskRequest { Id = "T1", Position = 1, State = PublicModels.Enums.OrderState.Active }, "ORD"));
+        await PollAsync(() => _cloud.GetAsync("brimerio/orders/ORD/positions/1"), r => r.IsSuccessStatusCode);
+        Assert.Equal(200, (await PushAsync(CloudAction.CreateTask, "ORD/1")).Status);
+        Assert.Equal(Core.Enums.OrderState.Active, (await _provider.GetRequiredService<IDmsRepository>().DmsOrderRepository.GetByIdAsync("ORD")).Value.Positions[1].State);
     }
 
     [Fact]

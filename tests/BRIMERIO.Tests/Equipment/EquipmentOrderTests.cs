@@ -83,6 +83,9 @@ public sealed class EquipmentOrderTests : IDisposable
         await cloud.DeleteAsync("brimerio/orders/ORD");
         Assert.Equal(200, (await PushAsync(cloud, CloudAction.RefreshOrderData, "*")).Status);
         Assert.Equal("V1", (await cloud.GetFromJsonAsync<CloudOrderResponse>("brimerio/orders/ORD"))!.VehicleId);
+        var restart = await PushAsync(cloud, CloudAction.StartTask, "ORD/1"); // reads the uploaded position
+        Assert.Equal(409, restart.Status);
+        Assert.StartsWith("Error, task is in wrong state Finished", restart.Error);
         await device.DisconnectAsync();
     }
 }

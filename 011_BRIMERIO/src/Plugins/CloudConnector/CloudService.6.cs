@@ -1,6 +1,7 @@
 using System.Net.Http.Json;
 using System.Net.WebSockets;
 using System.Text.Json;
+using System.Text.Json.Serialization;
 using System.Threading.Channels;
 using ErrorOr;
 using Microsoft.Extensions.Logging;
@@ -43,7 +44,8 @@ public partial class CloudService : ICloudService, ICloudExport, IDisposable
     private readonly IEquipmentRepository _repository;
     private readonly ISystemPlatform _platform;
     private readonly ILogger<CloudService> _logger;
-    private readonly JsonSerializerOptions _options = new(JsonSerializerDefaults.Web);
+    // cloud answers carry enums by name or number; a request is written as its model says (PutAsync)
+    private readonly JsonSerializerOptions _options = new(JsonSerializerDefaults.Web) { Converters = { new JsonStringEnumConverter() } };
     private readonly Channel<object> _queue = Channel.CreateUnbounded<object>(new UnboundedChannelOptions { SingleReader = true });
     private readonly CancellationTokenSource _cts = new();
     private readonly SemaphoreSlim _socketLock = new(1, 1);
@@ -171,7 +173,7 @@ public partial class CloudService : ICloudService, ICloudExport, IDisposable
 
         try
         {
-            HttpContent content = JsonContent.Create(action.CloudRequest, action.CloudRequest.GetType(), options: _options);
+            HttpContent content = JsonContent.Create(action.CloudRequest, action.CloudRequest.GetType(), options: JsonSerializerOptions.Web);
             if (!string.IsNullOrEmpty(action.FileName))
             {
                 content = new MultipartFormDataContent
