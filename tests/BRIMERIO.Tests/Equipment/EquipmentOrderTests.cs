@@ -83,9 +83,10 @@ public sealed class EquipmentOrderTests : IDisposable
         await cloud.DeleteAsync("brimerio/orders/ORD");
         Assert.Equal(200, (await PushAsync(cloud, CloudAction.RefreshOrderData, "*")).Status);
         Assert.Equal("V1", (await cloud.GetFromJsonAsync<CloudOrderResponse>("brimerio/orders/ORD"))!.VehicleId);
-        var restart = await PushAsync(cloud, CloudAction.StartTask, "ORD/1"); // reads the uploaded position
-        Assert.Equal(409, restart.Status);
-        Assert.StartsWith("Error, task is in wrong state Finished", restart.Error);
+        // reads the uploaded position; its first check is the task's state, whether or not the DMS's reset has arrived
+        var refinish = await PushAsync(cloud, CloudAction.FinishTask, "ORD/1");
+        Assert.Equal(403, refinish.Status);
+        Assert.Equal("Task is not Active (is Finished), change to Finished not possible", refinish.Error);
         await device.DisconnectAsync();
     }
 }
