@@ -36,11 +36,31 @@ internal sealed class ProgramEnvironment : IDisposable
 
     public void Dispose()
     {
+        WaitForMainToEnd();
         foreach (var (name, value) in _saved)
         {
             Environment.SetEnvironmentVariable(name, value);
         }
 
         Directory.Delete(_home, true);
+    }
+
+    /// <summary>
+    /// The factory's stop can return while Main's own stop is still closing the stores, so the
+    /// folder is deleted once Main has logged its last line for every start it logged.
+    /// </summary>
+    private void WaitForMainToEnd()
+    {
+        var logs = Path.Combine(AppDirectory, "logs");
+        for (var i = 0; i < 300 && Directory.Exists(logs); i++)
+        {
+            var log = string.Join("\n", Directory.GetFiles(logs, "brimerio-*.log").Select(File.ReadAllText));
+            if (log.Split("running async").Length == log.Split("----------------").Length)
+            {
+                return;
+            }
+
+            Thread.Sleep(100);
+        }
     }
 }
