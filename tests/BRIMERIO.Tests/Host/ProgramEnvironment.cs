@@ -31,6 +31,10 @@ internal sealed class ProgramEnvironment : IDisposable
 
     public string AppDirectory => Path.Combine(_home, "brimerio");
 
+    /// <summary>The program's log files, joined.</summary>
+    public string ReadLog() =>
+        string.Join("\n", Directory.GetFiles(Path.Combine(AppDirectory, "logs"), "brimerio-*.log").Select(File.ReadAllText));
+
     public static WebApplicationFactory<Program> CreateFactory() =>
         new WebApplicationFactory<Program>().WithWebHostBuilder(b => b.UseContentRoot(AppContext.BaseDirectory));
 
@@ -51,10 +55,9 @@ internal sealed class ProgramEnvironment : IDisposable
     /// </summary>
     private void WaitForMainToEnd()
     {
-        var logs = Path.Combine(AppDirectory, "logs");
-        for (var i = 0; i < 300 && Directory.Exists(logs); i++)
+        for (var i = 0; i < 300 && Directory.Exists(Path.Combine(AppDirectory, "logs")); i++)
         {
-            var log = string.Join("\n", Directory.GetFiles(logs, "brimerio-*.log").Select(File.ReadAllText));
+            var log = ReadLog();
             if (log.Split("running async").Length == log.Split("----------------").Length)
             {
                 return;

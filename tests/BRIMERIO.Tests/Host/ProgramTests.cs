@@ -89,7 +89,7 @@ public class ProgramTests : IDisposable
         for (var i = 0; i < 300 && !log.Contains(text); i++)
         {
             await Task.Delay(100);
-            log = string.Join("\n", Directory.GetFiles(Path.Combine(_environment.AppDirectory, "logs"), "brimerio-*.log").Select(File.ReadAllText));
+            log = _environment.ReadLog();
         }
 
         return log;
