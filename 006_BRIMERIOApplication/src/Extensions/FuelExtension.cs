@@ -61,7 +61,7 @@ public static class FuelExtension
             Fuel.UltraDiesel => AwnFuel.UltraDiesel,
             Fuel.Benzin => AwnFuel.Benzin,
             
-            _ => AwnFuel.BioDiesel
+            _ => AwnFuel.Undefined
         };
     }
 }

@@ -1,3 +1,5 @@
+using AxoNet.AwnCore;
+using BRIMERIO.Application.Extensions;
 using BRIMERIO.Application.PluginInterfaces.Mappings;
 using BRIMERIO.Core.Domain;
 using BRIMERIO.PublicModels.Cloud.Response;
@@ -54,6 +56,13 @@ public class MappingTests
 
         var cloud = Fill.All<CloudVehicleResponse>();
         Fill.AssertSame(cloud, cloud.FromCloudResponse().ToCloudRequest());
+    }
+
+    [Fact]
+    public void Fuel_without_a_network_code_is_sent_as_undefined()
+    {
+        Assert.Equal(AwnFuel.VehiclePetrol, CoreEnums.Fuel.Vps.ToAwnFuel());
+        Assert.Equal(AwnFuel.Undefined, CoreEnums.Fuel.Diesel.ToAwnFuel());
     }
 
     [Fact]
