@@ -331,8 +331,7 @@ public partial class CloudService : ICloudService, ICloudExport, IDisposable
         _logger.LogDebug("Deleting vehicle with id {id}",vehicleId);
         // Lade Vehicle um OwnerId zu ermitteln
         var vehicleResult = await _dmsRepository.DmsVehicleRepository.GetByIdAsync(vehicleId);
-        // Unlike HandleDeleteVehicleAsync, this checks only IsError before reading the vehicle.
-        if (vehicleResult.IsError)
+        if (vehicleResult.IsError || vehicleResult.Value == null)
         {
             return Error.NotFound(description: $"Vehicle '{vehicleId}' not found for cascade delete");
         }
