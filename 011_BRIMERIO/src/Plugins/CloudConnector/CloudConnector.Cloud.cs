@@ -24,7 +24,7 @@ public partial class CloudService : ICloudService, ICloudExport
         try
         {
             var path = resultUrl.StartsWith("http") 
-                ? new Uri(resultUrl).AbsolutePath 
+                ? new Uri(resultUrl).PathAndQuery 
                 : resultUrl;
 
             var resultBytes = await _httpClient.GetByteArrayAsync(path);
