@@ -28,6 +28,8 @@ public partial class  EvbeRio
 
             await sourceStream.CopyToAsync(destinationStream);
 
+            // the source is closed first: opened without delete sharing, it would block its delete on Windows
+            await sourceStream.DisposeAsync();
             File.Delete(fileName);
             return destFile;
         }
