@@ -68,6 +68,18 @@ public sealed class DeviceConnectorTests : IAsyncLifetime
     }
 
     [Fact]
+    public async Task ResultForOrderWithMissingVehicle_IsOneUnassignedResult()
+    {
+        await SeedOrderAsync();
+        await _device.SendAsync(ResultSend("A1", 1, "P-7"), CancellationToken.None);
+        await _device.SendAsync(ResultSend("ZZ", 1, "P-9"), CancellationToken.None);
+
+        // results are handled in turn: once the second is stored, the first is done
+        await WaitUntil(() => _host.Dms.DmsResultRepository.ExistsAsync("P-9").Result);
+        Assert.Single((await _host.Dms.DmsResultRepository.GetByIdAsync("A1")).Value.Results);
+    }
+
+    [Fact]
     public async Task ResultForMissingPosition_IsStoredOnThePositionOfItsTaskId_PastShortTaskIds()
     {
         await SeedOrderAsync();

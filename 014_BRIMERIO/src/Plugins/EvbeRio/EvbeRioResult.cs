@@ -117,7 +117,7 @@ public partial class  EvbeRio
         {
             _logger.LogWarning("vehicle does not exist, result skipped");
             await HandleUnassignedResult(resultId, received, resultFile, isPdf);
-            return false;
+            return true; // stored as unassigned result, so the caller's fallback does not store it again
         }
 
         var result = CreateResult(vehicleResult.Value, resultId, resultFile, isPdf);
@@ -149,7 +149,7 @@ public partial class  EvbeRio
         {
             _logger.LogWarning("vehicle does not exist, result skipped");
             await HandleUnassignedResult(resultId, received, resultFile, isPdf);
-            return false;
+            return true; // stored as unassigned result, so the caller's fallback does not store it again
         }
 
         var result = CreateResult(vehicleResult.Value, resultId, resultFile, isPdf);
