@@ -135,11 +135,13 @@ public partial class EvbeRio : IEvbeRio
         _resultService.LogoutAsync();
         _setpointService.LogoutAsync();
         _inventoryService.LogoutAsync();
+        _notificationService.LogoutAsync();
 
         _orderService.DisconnectAsync();
         _resultService.DisconnectAsync();
         _setpointService.DisconnectAsync();
         _inventoryService.DisconnectAsync();
+        _notificationService.DisconnectAsync();
     }
 
     public async Task<ErrorOr<Created>> CreateAwnOrder(string orderNumber, int position)
