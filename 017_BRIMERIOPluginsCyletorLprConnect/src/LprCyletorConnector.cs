@@ -18,6 +18,7 @@ public class LprCyletorConnector : ICyletorLprConnector
     private readonly ILogger<LprCyletorConnector> _logger;
     private bool _isConnected;
     private readonly CancellationTokenSource _lifeTimeTokenSource;
+    private readonly Task _connectionTask;
 
     public LprCyletorConnector(IServiceFactory serviceFactory, ILogger<LprCyletorConnector> logger)
     {
@@ -26,19 +27,24 @@ public class LprCyletorConnector : ICyletorLprConnector
         _lifeTimeTokenSource = new CancellationTokenSource();
         // The loop is started without being awaited, so construction returns before any connection
         // exists and LprIsConnected stays false until login completes.
-        _ = Task.Run(() => ConnectionTask(_lifeTimeTokenSource.Token));
+        _connectionTask = Task.Run(() => ConnectionTask(_lifeTimeTokenSource.Token));
     }
 
     public bool LprIsConnected => _isConnected;
 
     public void Close()
     {
-        // Cancelling first stops the receive loop before logout and disconnect run.
+        // Cancelling first stops the receive loop, which logs out and disconnects; once it has ended,
+        // logout and disconnect run here only if it did not get to them.
         _lifeTimeTokenSource?.Cancel();
         try
         {
-            _lprService.LogoutAsync();
-            _lprService.DisconnectAsync();
+            Task.WaitAny([_connectionTask], TimeSpan.FromSeconds(10));
+            if (_isConnected)
+            {
+                _lprService.LogoutAsync().GetAwaiter().GetResult();
+                _lprService.DisconnectAsync().GetAwaiter().GetResult();
+            }
         }
         catch (Exception ex)
         {
@@ -148,8 +154,8 @@ public class LprCyletorConnector : ICyletorLprConnector
             {
                 _logger.LogError(ex, "LPR CYLETOR connection error");
                 // Only disconnect is tried after an error, and its own failure is ignored so the
-                // retry loop keeps going.
-                if (_isConnected)
+                // retry loop keeps going. A connection whose login failed is closed as well.
+                if (_isConnected || _lprService.IsConnected)
                 {
                     try
                     {

@@ -129,6 +129,16 @@ public sealed class DeviceConnectorTests : IAsyncLifetime
     }
 
     [Fact]
+    public async Task LprClose_WhileConnected_EndsLoggedOutOfNetman()
+    {
+        var lpr = _host.Lpr;
+        lpr.Close();
+
+        Assert.False(lpr.LprIsConnected);
+        Assert.DoesNotContain("NGID_00L01", await _host.EvbeRio.GetConfig(allKnownServices: false));
+    }
+
+    [Fact]
     public async Task Relay_SendsTheManufacturer()
     {
         Assert.False((await _host.Relay.RelayLicenseAsync("ACME")).IsError);
