@@ -42,8 +42,8 @@ public sealed class CyletorDeviceLicenseRelayService : ICyletorDeviceLicenseRela
 
             try
             {
-                // Any exception from connect through disconnect becomes a failure result; logout
-                // and disconnect are skipped once an earlier step throws.
+                // Any exception from connect through disconnect becomes a failure result; once an
+                // earlier step throws, logout is skipped and the connection is closed in the catch.
                 await service.ConnectAsync(CancellationToken.None);
                 await service.LoginAsync(CancellationToken.None);
 
@@ -62,6 +62,10 @@ public sealed class CyletorDeviceLicenseRelayService : ICyletorDeviceLicenseRela
             catch (Exception ex)
             {
                 _logger.LogWarning(ex, "Failed to relay license for manufacturer {manufacturer}", manufacturer);
+                if (service.IsConnected)
+                {
+                    await service.DisconnectAsync(CancellationToken.None);
+                }
                 return Error.Failure("General.Failure", ex.Message);
             }
         }
