@@ -58,6 +58,96 @@ public class StatusControlsTests
     }
 
     [Fact]
+    public async Task LoginGrids_ShowRowsUpdatedInPlace_WhenTheEventComesFromAnotherThread()
+    {
+        using var ui = UiContext.Create();
+        var (dms, equipment, events) = AddLoginStores(ui);
+        try
+        {
+            await dms.DmsLoginRepository.CreateAsync(new LoginModel { Id = "DMS01WKSTAT_001", IPAddress = "127.0.0.1" });
+            await equipment.EquipmentLoginRepository.CreateAsync(new LoginModel { Id = "EQU01WKSTAT_002", IPAddress = "127.0.0.1" });
+            var dmsGrid = ui.Render<StatusDmsControl>();
+            var equipmentGrid = ui.Render<StatusEquipmentControl>();
+
+            // the same clients log in again from other addresses: their rows stay and change
+            await dms.DmsLoginRepository.UpdateAsync(new LoginModel { Id = "DMS01WKSTAT_001", IPAddress = "10.0.0.1" });
+            await equipment.EquipmentLoginRepository.UpdateAsync(new LoginModel { Id = "EQU01WKSTAT_002", IPAddress = "10.0.0.2" });
+            await Task.Run(() => events.Publish(new ServiceLoggedInEvent()));
+            dmsGrid.WaitForAssertion(() => Assert.Contains("10.0.0.1", dmsGrid.Markup));
+            equipmentGrid.WaitForAssertion(() => Assert.Contains("10.0.0.2", equipmentGrid.Markup));
+        }
+        finally
+        {
+            dms.Close();
+            equipment.Close();
+        }
+    }
+
+    [Fact]
+    public async Task LoginGrids_KeepTheirRows_WhenTheReloadOnALoginEventFails()
+    {
+        using var ui = UiContext.Create();
+        var (dms, equipment, events) = AddLoginStores(ui);
+        try
+        {
+            await dms.DmsLoginRepository.CreateAsync(new LoginModel { Id = "DMS01WKSTAT_001", IPAddress = "127.0.0.1" });
+            await equipment.EquipmentLoginRepository.CreateAsync(new LoginModel { Id = "EQU01WKSTAT_002", IPAddress = "127.0.0.1" });
+            var dmsGrid = ui.Render<StatusDmsControl>();
+            var equipmentGrid = ui.Render<StatusEquipmentControl>();
+
+            // an Id without a location cannot be split into a row, so the reload throws; that
+            // must not leave the event handlers
+            await dms.DmsLoginRepository.CreateAsync(new LoginModel { Id = "DMS", IPAddress = "127.0.0.1" });
+            await equipment.EquipmentLoginRepository.CreateAsync(new LoginModel { Id = "EQU", IPAddress = "127.0.0.1" });
+            var publisher = new ThrowCatchingContext();
+            await Task.Run(() =>
+            {
+                SynchronizationContext.SetSynchronizationContext(publisher);
+                events.Publish(new ServiceLoggedInEvent());
+            });
+
+            Assert.Empty(publisher.Escaped);
+            Assert.Contains("WKSTAT_001", dmsGrid.Markup);
+            Assert.Contains("WKSTAT_002", equipmentGrid.Markup);
+        }
+        finally
+        {
+            dms.Close();
+            equipment.Close();
+        }
+    }
+
+    private static (IDmsRepository, IEquipmentRepository, IEventAggregator) AddLoginStores(BunitContext ui)
+    {
+        ui.Services.AddSingleton<ISystemPlatform>(new TestPlatform());
+        ui.Services.AddSingleton<IEventAggregator, EventAggregator>();
+        ui.Services.AddLiteDbDmsRepository().AddLiteDbEquipmentRepository().AddApplicationServices();
+        return (ui.Services.GetRequiredService<IDmsRepository>(), ui.Services.GetRequiredService<IEquipmentRepository>(),
+            ui.Services.GetRequiredService<IEventAggregator>());
+    }
+
+    /// <summary>
+    /// The publisher's context: an exception that leaves an async void handler is posted here (on a
+    /// thread without one it would end the process), and kept.
+    /// </summary>
+    private sealed class ThrowCatchingContext : SynchronizationContext
+    {
+        public List<Exception> Escaped { get; } = [];
+
+        public override void Post(SendOrPostCallback d, object? state)
+        {
+            try
+            {
+                d(state);
+            }
+            catch (Exception e)
+            {
+                Escaped.Add(e);
+            }
+        }
+    }
+
+    [Fact]
     public async Task InformationControl_ShowsVersionAndState_AndFollowsStateChangedEvents()
     {
         await using var host = new DeviceHost();

@@ -39,17 +39,34 @@ public class StatusDmsControl: ComponentBase, IDisposable, IEventSubscriber<Serv
     }
 
     /// <summary>
-    /// This is async void because the event interface returns void, so an exception after the await
-    /// is not returned to the publisher.
+    /// This is async void because the event interface returns void, so nothing is returned to the
+    /// publisher. The publisher may raise it on any thread: the reload and the rerender run on the
+    /// renderer's dispatcher, and a failed reload is logged and leaves the rows as they were.
     /// </summary>
     public async void OnEvent(ServiceLoggedInEvent eventData)
     {
-        await UpdateApiLogins();
+        try
+        {
+            await InvokeAsync(UpdateApiLogins);
+            await InvokeAsync(StateHasChanged);
+        }
+        catch (Exception e)
+        {
+            Logger?.LogError(e, "reloading the logins failed");
+        }
     }
 
     public async void OnEvent(ServiceLoggedOutEvent eventData)
     {
-        await UpdateApiLogins();
+        try
+        {
+            await InvokeAsync(UpdateApiLogins);
+            await InvokeAsync(StateHasChanged);
+        }
+        catch (Exception e)
+        {
+            Logger?.LogError(e, "reloading the logins failed");
+        }
     }
 
     protected override async Task OnInitializedAsync()

@@ -39,15 +39,33 @@ public partial class StatusEquipmentControl : IDisposable, IEventSubscriber<Serv
 
     /// <summary>
     /// Login and logout events both reload the full list rather than applying the single change.
+    /// They may come on any thread: the reload and the rerender run on the renderer's dispatcher,
+    /// and a failed reload is logged and leaves the rows as they were.
     /// </summary>
     public async void OnEvent(ServiceLoggedInEvent eventData)
     {
-        await UpdateApiLogins();
+        try
+        {
+            await InvokeAsync(UpdateApiLogins);
+            await InvokeAsync(StateHasChanged);
+        }
+        catch (Exception e)
+        {
+            Logger?.LogError(e, "reloading the logins failed");
+        }
     }
 
     public async void OnEvent(ServiceLoggedOutEvent eventData)
     {
-        await UpdateApiLogins();
+        try
+        {
+            await InvokeAsync(UpdateApiLogins);
+            await InvokeAsync(StateHasChanged);
+        }
+        catch (Exception e)
+        {
+            Logger?.LogError(e, "reloading the logins failed");
+        }
     }
 
     protected override async Task OnInitializedAsync()
