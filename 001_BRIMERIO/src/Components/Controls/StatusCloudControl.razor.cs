@@ -22,6 +22,7 @@ public partial class StatusCloudControl : IDisposable
 
 	public void Dispose()
 	{
+		Controller.UpdateInfoClouds -= OnUpdateInfoClouds;
 		GC.SuppressFinalize(this);
 	}
 
@@ -64,7 +65,7 @@ public partial class StatusCloudControl : IDisposable
 
 			if (Controller.Clouds.Count == 0)
 			{
-				StateHasChanged();
+				InvokeAsync(StateHasChanged);
 				return;
 			}
 
@@ -91,18 +92,21 @@ public partial class StatusCloudControl : IDisposable
 				}
 			}
 
-			StateHasChanged();
+			// The update comes from the polling task, so the rerender runs on the renderer's
+			// dispatcher.
+			InvokeAsync(StateHasChanged);
 		}
 	}
 
-	protected void DblCloudStatusClicked(InfoCloud? item)
+	protected async Task DblCloudStatusClicked(InfoCloud? item)
 	{
 		if (item is null)
 		{
 			return;
 		}
 
-		_ = Task.Run(async () =>
+		// Awaited, so a failed save reaches the caller instead of being lost with the task.
+		await Task.Run(async () =>
 		{
 			// The page is reloaded only after the platform choice is saved.
 			await Controller.SavePlatformAsync(item.Name).ConfigureAwait(false);

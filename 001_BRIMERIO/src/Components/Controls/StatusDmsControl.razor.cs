@@ -38,6 +38,7 @@ public partial class StatusDmsControl : IDisposable
 
 	public void Dispose()
 	{
+		Controller.UpdateInfoDmss -= OnUpdateInfoDmss;
 		GC.SuppressFinalize(this);
 	}
 
@@ -58,7 +59,9 @@ public partial class StatusDmsControl : IDisposable
 	{
 		base.OnInitialized();
 		Controller.UpdateInfoDmss += OnUpdateInfoDmss;
-		TabName = TabControl.UsePopup ? LocSettings["PopupTabName"].Value : LocSettings["TabName"].Value;
+		// The default is assigned to the field so the setter does not save it over the stored name,
+		// which is read only after the first render.
+		_tabName = TabControl.UsePopup ? LocSettings["PopupTabName"].Value : LocSettings["TabName"].Value;
 	}
 
 	private void AfterFirstRender()
@@ -135,10 +138,14 @@ public partial class StatusDmsControl : IDisposable
 	private void OnUpdateInfoDmss()
 	{
 		// Replaces the whole list on each update, discarding entries added by
-		// DmsStatusAndSettings.
-		Dmss.Clear();
-		Dmss.AddRange(GetInfoDmss());
-		StateHasChanged();
+		// DmsStatusAndSettings. The update comes from the polling task, so the list is replaced and
+		// rerendered on the renderer's dispatcher.
+		InvokeAsync(() =>
+		{
+			Dmss.Clear();
+			Dmss.AddRange(GetInfoDmss());
+			StateHasChanged();
+		});
 	}
 
 	private async Task ControllerAfterFirstRender(string? tabName)

@@ -56,9 +56,13 @@ public partial class StatusEquipmentControl : IDisposable
 		// Not awaited, so the list below is built from the modules as they stand now, before the
 		// reload finishes.
 		Controller.ReloadLinkInfoModuleAsync();
-		CreateInfoEquipmentManagerModule();
-		// Elapsed fires off the render thread, so the rerender is marshalled through InvokeAsync.
-		InvokeAsync(StateHasChanged);
+		// Elapsed fires off the render thread, so the list is rebuilt and rerendered through
+		// InvokeAsync, never while a render reads it.
+		InvokeAsync(() =>
+		{
+			CreateInfoEquipmentManagerModule();
+			StateHasChanged();
+		});
 
 		_timer.Start();
 	}
