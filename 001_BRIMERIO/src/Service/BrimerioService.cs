@@ -39,6 +39,7 @@ namespace BRIMERIO.Service
         private readonly HistoryCleanup _historyCleanup;
         private readonly LprCleanup _lprCleanup;
         private bool _running;
+        private readonly SemaphoreSlim _busy = new(1, 1);
 
         public BrimerioService(IDmsRepository dmsRepository, IEquipmentRepository equipmentRepository, ILprRepository lprRepository, IEvbeRio dmsConnector, ICyletorEquipmentConnector equipmentConnector, ICyletorLprConnector lprConnector, ICloudConnector cloudConnector, IEquipmentNotificationPublisher equipmentNotificationPublisher, IDmsNotificationPublisher dmsNotificationPublisher, ISystemPlatform platform, ILogger<BrimerioService> logger, DmsCleanup dmsCleanup, EquipmentCleanup equipmentCleanup, HistoryCleanup historyCleanup, LprCleanup lprCleanup)
         {
@@ -93,6 +94,9 @@ namespace BRIMERIO.Service
                     // the sync.
                     if (counter % 30 == 0) // every 5 min
                     {
+                        // The shutdown handler closes the repositories only once a save or cleanup
+                        // begun here has ended; after a stop none begins.
+                        await _busy.WaitAsync(stoppingToken);
                         try
                         {
                             // Make a backup of the main database to the disk
@@ -108,6 +112,10 @@ namespace BRIMERIO.Service
                         {
                             _logger.LogError(e, "LiteDB error: {error}", e.Message);
                         }
+                        finally
+                        {
+                            _busy.Release();
+                        }
                     }
                     if (counter > 0)
                     {
@@ -115,10 +123,18 @@ namespace BRIMERIO.Service
                         // that the cleanups run at 2880, 5760, and so on.
                         if (counter % 2880 == 0 || counter == 1) // every 8 hours (and once at startup)
                         {
-                            await _dmsCleanup.RunCleanup();
-                            await _equipmentCleanup.RunCleanup();
-                            await _historyCleanup.RunCleanup();
-                            await _lprCleanup.RunCleanup();
+                            await _busy.WaitAsync(stoppingToken);
+                            try
+                            {
+                                await _dmsCleanup.RunCleanup();
+                                await _equipmentCleanup.RunCleanup();
+                                await _historyCleanup.RunCleanup();
+                                await _lprCleanup.RunCleanup();
+                            }
+                            finally
+                            {
+                                _busy.Release();
+                            }
                         }
                     }
                     counter++;
@@ -143,7 +159,7 @@ namespace BRIMERIO.Service
 
         /// <summary>
         /// Runs on cancellation of stoppingToken. The cloud connector is closed first and the
-        /// repositories last.
+        /// repositories last, once the service loop has left its save or cleanup.
         /// </summary>
         private void ShutdownHandler()
         {
@@ -160,6 +176,7 @@ namespace BRIMERIO.Service
             _equipmentNotificationPublisher.Close();
             _logger.LogInformation("CyletorConnectors closed");
 
+            _busy.Wait();
             _dmsRepository.Close();
             _equipmentRepository.Close();
             _lprRepository.Close();

@@ -1,10 +1,13 @@
 using System.Net;
+using System.Runtime.Versioning;
 using System.Text.Json;
 using BRIMERIO.Application.Interfaces.Platform;
 using BRIMERIO.Core.Enums;
 using BRIMERIO.Helper;
 using BRIMERIO.Model;
+using BRIMERIO.Platform.Linux;
 using BRIMERIO.Tests.Cloud;
+using Microsoft.AspNetCore.Hosting;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 
@@ -64,6 +67,29 @@ public class ProgramTests : IDisposable
     }
 
     [Fact]
+    [UnsupportedOSPlatform("windows")]
+    public async Task StopDuringTheSave_ClosesTheStoresOnceTheSaveHasEnded()
+    {
+        var platform = new SavingPlatform();
+        await using var factory = ProgramEnvironment.CreateFactory().WithWebHostBuilder(b => b.ConfigureServices(s => s.AddSingleton<ISystemPlatform>(platform)));
+        factory.CreateClient().Dispose();
+        await ReadLogUntilAsync("BrimerioService is now running in background.");
+        platform.Hold = true;
+        // the service loop's first save, 10 s after it starts, reads the DMS data file's name
+        Assert.True(platform.Saving.Wait(TimeSpan.FromSeconds(30)));
+
+        factory.Services.GetRequiredService<IHostApplicationLifetime>().StopApplication();
+        await ReadLogUntilAsync("CyletorConnectors closed");
+        await Task.Delay(500);
+        Assert.DoesNotContain("Repositories closed", _environment.ReadLog());
+
+        platform.Saved.Set();
+        var log = await ReadLogUntilAsync("----------------");
+        Assert.Contains("Repositories closed", log);
+        Assert.DoesNotContain("BrimerioService has stopped due to an error", log);
+    }
+
+    [Fact]
     public async Task SslEnabled_InstallsTheWelteLinCertificate_AndWritesTheHttpsEndpoint()
     {
         await using var certificateServer = await CloudConnectorTests.StartCloudAsync();
@@ -93,5 +119,29 @@ public class ProgramTests : IDisposable
         }
 
         return log;
+    }
+
+    /// <summary>The program's platform, whose DMS data file name waits, once held, until the test lets the save go on.</summary>
+    [UnsupportedOSPlatform("windows")]
+    private sealed class SavingPlatform() : PlatformLinux(true), ISystemPlatform
+    {
+        public bool Hold { get; set; }
+        public ManualResetEventSlim Saving { get; } = new();
+        public ManualResetEventSlim Saved { get; } = new();
+
+        public new string DmsDataFile
+        {
+            get
+            {
+                if (Hold)
+                {
+                    Saving.Set();
+                    Saved.Wait();
+                }
+
+                return base.DmsDataFile;
+            }
+            set => base.DmsDataFile = value;
+        }
     }
 }
