@@ -16,7 +16,7 @@ public static class ModelStateExtension
             foreach (var key in modelState.Keys)
             {
                 var value = modelState[key];
-                if (value is not null && value.ValidationState != ModelValidationState.Valid)
+                if (value is not null && value.ValidationState == ModelValidationState.Invalid)
                 {
                     dict.Add(key, value.Errors[0].ErrorMessage);
                 }

@@ -6,6 +6,8 @@ using System.Text.Json.Nodes;
 using AxoNet.AwnCore;
 using AxoNet.AwnCore.Interfaces;
 using BRIMERIO.Application.Interfaces.Platform;
+using BRIMERIO.Extensions;
+using Microsoft.AspNetCore.Mvc.ModelBinding;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 
@@ -73,6 +75,28 @@ public class EquipmentApiTests(ApiProgram program)
         Assert.Single((await program.GetJsonAsync("history/results/vin/VIN8?id=AWNTXEM071")).AsArray());
         var all = (await program.GetJsonAsync("history/results?id=AWNTXEM071&age=120")).AsArray().Single()!;
         Assert.Equal(("P-8", "KBA8"), ((string?)all["licensePlate"], (string?)all["kbaNumber"]));
+    }
+
+    /// <summary>A body that reads as no request is refused as not valid, as a request with a field missing is.</summary>
+    [Theory]
+    [InlineData("{\"resultId\":\"0123\"}")]
+    [InlineData("{\"resultId\":123,\"taskId\":\"AWNTXEM071\"}")]
+    public async Task UnassignedResult_NotValid_IsUnprocessable(string body)
+    {
+        using var response = await program.Client.PostAsync("equipment/result/unassigned", new StringContent(body, Encoding.UTF8, "application/json"));
+
+        Assert.Equal(HttpStatusCode.UnprocessableEntity, response.StatusCode);
+    }
+
+    /// <summary>The 422 answer names each key with an error; a value bound but not validated has none.</summary>
+    [Fact]
+    public void ValidationAnswer_NamesOnlyTheKeysWithAnError()
+    {
+        var modelState = new ModelStateDictionary();
+        modelState.SetModelValue("resultId", "0123", "0123");
+        modelState.AddModelError("taskId", "The TaskId field is required.");
+
+        Assert.Equal(new Dictionary<string, string> { ["taskId"] = "The TaskId field is required." }, modelState.ToDict());
     }
 
     [Theory]

@@ -111,7 +111,7 @@ public class EquipmentResultController : ControllerBase
     [ProducesResponseType(StatusCodes.Status200OK)]
     public async Task<ActionResult> SendUnassignedResult([FromBody] CreateUnassignedResultRequest request)
     {
-        _logger.LogDebug("Send unassigned result {resultId} started", request.ResultId);
+        _logger.LogDebug("Send unassigned result {resultId} started", request?.ResultId);
 
         if (!ModelState.IsValid)
         {
