@@ -64,6 +64,7 @@ public class DmsApiTests(ApiProgram program)
 
         var encrypted = new { id = "M2M01", encryptedSessionKey = "a2V5", data = "ZGF0YQ==" };
         Assert.Equal(HttpStatusCode.BadRequest, (await client.PutAsJsonAsync("equipment/m2m/data", encrypted with { data = "" })).StatusCode);
+        Assert.Equal(HttpStatusCode.BadRequest, (await client.PutAsync("equipment/m2m/data", Text("[]", "application/json"))).StatusCode);
         Assert.Equal(HttpStatusCode.OK, (await client.PutAsJsonAsync("equipment/m2m/data", encrypted)).StatusCode);
         await DeviceHost.WaitUntil(() => program.GetJsonAsync("dms/m2m/data/M2M01").Result.AsArray().Count == 2);
         var latest = await program.GetJsonAsync("dms/m2m/data/M2M01/latest");

@@ -169,7 +169,7 @@ public class EquipmentM2MController : ControllerBase
 
         // Whitespace-only values count as missing. This check comes before the connection check,
         // so incomplete requests get a 400 rather than a 503.
-        if (string.IsNullOrWhiteSpace(request.Id) ||
+        if (string.IsNullOrWhiteSpace(request?.Id) ||
             string.IsNullOrWhiteSpace(request.EncryptedSessionKey) ||
             string.IsNullOrWhiteSpace(request.Data))
         {
