@@ -78,11 +78,11 @@ public class CustomXmlCommentsSchemaFilter : ISchemaFilter
         if (exampleNode != null)
         {
             string exampleNodeText;
-            // String examples are wrapped in quotes so the raw text reads as a string literal;
-            // other types keep the text as written.
+            // The text is added as a JSON string, which is written with its own quotes, so string
+            // examples keep the text as written, as other types do.
             if (schema.Type?.ToString() == "String")
             {
-                exampleNodeText = "\"" + exampleNode.InnerXml + "\"";
+                exampleNodeText = exampleNode.InnerXml;
             }
             else
             {

@@ -52,8 +52,8 @@ public class DescribeEnumMembers : ISchemaFilter
         foreach (var enumMemberName in Enum.GetNames(enumtype))
         {
             // "F:" is the XML documentation prefix for fields, which is how enum members are
-            // listed.
-            var fullEnumMemberName = $"F:{enumtype.FullName}.{enumMemberName}";
+            // listed; a nested type's name is joined there with a dot, not the runtime's plus.
+            var fullEnumMemberName = $"F:{enumtype.FullName!.Replace('+', '.')}.{enumMemberName}";
 
             var enumMemberComments = 
                 _xmlComments.XPathEvaluate($"normalize-space(//member[@name = '{fullEnumMemberName}']/summary/text())") as string;
