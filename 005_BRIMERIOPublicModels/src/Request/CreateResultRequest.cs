@@ -13,13 +13,12 @@ namespace BRIMERIO.PublicModels.Request
         public string TaskId { get; set; }
         public string? BriefResult { get; set; }
         /// <summary>
-        /// Required never fails on this non-nullable DateTime or the enum below; an omitted value
-        /// arrives as its default and still passes validation.
+        /// Nullable, as the enum below, so that Required rejects an omitted value.
         /// </summary>
         [Required]
-        public DateTime Created { get; set; }
+        public DateTime? Created { get; set; }
         [Required]
-        public ResultType ResultType { get; set; }
+        public ResultType? ResultType { get; set; }
         [Required]
         public string Data { get; set; }
     }
