@@ -19,7 +19,7 @@ public class LiteDbDmsResultRepository : LiteDbGenericRepository<UnassignedResul
 
     public override Task<ErrorOr<Created>> CreateAsync(UnassignedResultsModel results, bool keepLastModified = false)
     {
-        var exists = Data.FindById(results.Id) ?? Data.FindOne(x => x.LicensePlate == results.LicensePlate || (x.Vin == results.Vin && x.Vin != ""));
+        var exists = Data.FindById(results.Id) ?? Data.FindOne(x => x.LicensePlate == results.LicensePlate || (x.Vin == results.Vin && x.Vin != "" && x.Vin != null));
         if (exists != null)
         {
             foreach (var result in results.Results)

@@ -58,14 +58,16 @@ public class DmsRepositoryTests
         dms.Close();
     }
 
-    [Fact]
-    public async Task UnassignedResults_TwoPlatesWithoutVin_StayTwoRecords()
+    [Theory]
+    [InlineData("")]
+    [InlineData(null)]
+    public async Task UnassignedResults_TwoPlatesWithoutVin_StayTwoRecords(string? vin)
     {
         using var provider = new TestPlatform().Build(s => s.AddLiteDbDmsRepository());
         var dms = provider.GetRequiredService<IDmsRepository>();
         foreach (var plate in new[] { "P-1", "P-2", "P-1" })
         {
-            var unassigned = new UnassignedResultsModel { Id = plate, LicensePlate = plate, Vin = string.Empty, KbaNumber = string.Empty, OrderNumber = string.Empty };
+            var unassigned = new UnassignedResultsModel { Id = plate, LicensePlate = plate, Vin = vin!, KbaNumber = string.Empty, OrderNumber = string.Empty };
             unassigned.Results.Add(new ResultModel { Id = Guid.NewGuid().ToString() });
             Assert.False((await dms.DmsResultRepository.CreateAsync(unassigned, keepLastModified: true)).IsError);
         }
