@@ -38,6 +38,7 @@ public class LiteDbDmsRepository : IDmsRepository
             // rebuild database with encryption
             _liteDatabase = new LiteDatabase(ConnectionString(platform, false));
             DatabaseSchema.Rebuild(logger, _liteDatabase);
+            _liteDatabase.Dispose();
             _liteDatabase = new LiteDatabase(ConnectionString(platform));
         }
 

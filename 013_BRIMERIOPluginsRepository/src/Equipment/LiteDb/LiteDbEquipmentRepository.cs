@@ -37,6 +37,7 @@ public class LiteDbEquipmentRepository : IEquipmentRepository, IRepository
             if (e.Message != "File is not encrypted.") throw;
             _liteDatabase = new LiteDatabase(ConnectionString(platform, false));
             DatabaseSchema.Rebuild(logger, _liteDatabase);
+            _liteDatabase.Dispose();
             // open with encryption
             _liteDatabase = new LiteDatabase(ConnectionString(platform));
         }
