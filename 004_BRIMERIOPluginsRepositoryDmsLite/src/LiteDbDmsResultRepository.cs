@@ -56,6 +56,11 @@ public class LiteDbDmsResultRepository : LiteDbGenericRepository<UnassignedResul
 
             Data.Update(exists);
         }
+        else
+        {
+            return Task.FromResult<ErrorOr<Updated>>(Error.NotFound("General.NotFound",
+                GetModelName(typeof(UnassignedResultsModel).ToString()) + " with id " + results.LicensePlate + " not found"));
+        }
 
         return Task.FromResult<ErrorOr<Updated>>(Result.Updated);
     }
@@ -66,6 +71,11 @@ public class LiteDbDmsResultRepository : LiteDbGenericRepository<UnassignedResul
         if (record != null)
         {
             Data.Delete(record.Id);
+        }
+        else
+        {
+            return Task.FromResult<ErrorOr<Deleted>>(Error.NotFound("General.NotFound",
+                GetModelName(typeof(UnassignedResultsModel).ToString()) + " with id " + plateOrVin + " not found"));
         }
 
         return Task.FromResult<ErrorOr<Deleted>>(Result.Deleted);
