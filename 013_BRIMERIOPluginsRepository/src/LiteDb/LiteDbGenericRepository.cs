@@ -87,7 +87,7 @@ public class LiteDbGenericRepository<T> : IGenericRepository<T>
         if (name.Contains("order", StringComparison.InvariantCultureIgnoreCase)) return "Order";
         if (name.Contains("owner", StringComparison.InvariantCultureIgnoreCase)) return "Owner";
         if (name.Contains("vehicle", StringComparison.InvariantCultureIgnoreCase)) return "Vehicle";
-        if (name.Contains("results", StringComparison.InvariantCultureIgnoreCase)) return "Result";
+        if (name.Contains("result", StringComparison.InvariantCultureIgnoreCase)) return "Result";
         if (name.Contains("m2m", StringComparison.InvariantCultureIgnoreCase)) return "M2MData";
         return name;
     }

@@ -142,9 +142,9 @@ public class LiteDbGenericRepository<T> : IGenericRepository<T> where T : BaseMo
             return "Vehicle";
         }
 
-        // Matches "results" while GetDbName matches "result", so a type name containing only
-        // "result" gets a collection name but keeps its full name in messages.
-        if (name.Contains("results", StringComparison.InvariantCultureIgnoreCase))
+        // Matches "result" as GetDbName does, so every type stored in "results" is named "Result"
+        // in messages.
+        if (name.Contains("result", StringComparison.InvariantCultureIgnoreCase))
         {
             return "Result";
         }
