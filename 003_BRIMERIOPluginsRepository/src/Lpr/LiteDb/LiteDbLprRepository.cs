@@ -27,6 +27,7 @@ public class LiteDbLprRepository : ILprRepository
     private readonly ILiteCollection<PersistentId> _persistentId;
     private readonly ISystemPlatform _platform;
     private readonly Lock _eventIdLock = new Lock();
+    private readonly Lock _registrationLock = new Lock();
 
     public LiteDbLprRepository(ISystemPlatform platform, ILogger<LiteDbLprRepository> logger) {
         _logger = logger;
@@ -89,6 +90,7 @@ public class LiteDbLprRepository : ILprRepository
     }
 
     public Task<ErrorOr<Created>> CreateOrUpdateCaptureAsync(string registration, CaptureModel capture) {
+        using var registrationLock = _registrationLock.EnterScope();
         var model = _registrations.FindById(registration);
         if (model is not null) {
             model.Capture.Add(capture);
