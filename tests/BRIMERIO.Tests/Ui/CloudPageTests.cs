@@ -9,12 +9,15 @@ using BRIMERIO.Model;
 using BRIMERIO.Plugins.CloudConnector;
 using BRIMERIO.Plugins.Repository.Dms.LiteDb;
 using BRIMERIO.Plugins.Repository.Equipment.LiteDb;
+using BRIMERIO.PublicModels.Cloud.Response;
 using BRIMERIO.Resources;
 using BRIMERIO.Tests.Cloud;
 using BRIMERIO.Tests.Repositories;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Components.Web;
+using ErrorOr;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging.Abstractions;
 using MvvmGen.Events;
 using Radzen.Blazor;
 
@@ -87,6 +90,76 @@ public sealed class CloudPageTests : IAsyncLifetime
         Assert.Null(await connector.GetService("c1"));
     }
 
+    [Fact]
+    public async Task Check_LinksThePrivacyPolicyOnlyWhenItIsAnHttpOrHttpsUrl()
+    {
+        var check = await CheckAsync(new CheckedCloud { PrivacyPolicy = "javascript:void(0)" });
+
+        check.WaitForAssertion(() => Assert.Contains(CommonResources.LicenseNotValid, check.Markup));
+        Assert.Contains("<strong>javascript:void(0)</strong>", check.Markup);
+        Assert.DoesNotContain("href=\"javascript:", check.Markup);
+    }
+
+    [Fact]
+    public async Task Check_StopsAtAnUnhealthyAnswer_AfterAHealthyCheck()
+    {
+        var cloud = new CheckedCloud();
+        var check = await CheckAsync(cloud);
+        // a healthy cloud gets as far as the licence, which the stand-in refuses
+        check.WaitForAssertion(() => Assert.Contains(CommonResources.LicenseNotValid, check.Markup));
+
+        cloud.Healthy = false;
+        await Button(check, CommonResources.CheckCloudConnection).ClickAsync(new MouseEventArgs());
+
+        check.WaitForAssertion(() => Assert.Contains(CommonResources.CloudEndpointNotHealthy, check.Markup));
+        Assert.True(AddButton(check).Disabled);
+    }
+
+    /// <summary>
+    /// Renders the new-cloud form with the stand-in's URL and runs its check against the given cloud.
+    /// </summary>
+    private async Task<IRenderedComponent<CloudNewControl>> CheckAsync(CheckedCloud cloud)
+    {
+        _ui.Services.AddSingleton<ICloudSupport>(cloud);
+        var check = _ui.Render<CloudNewControl>();
+        await check.InvokeAsync(() => check.FindComponent<RadzenTextBox>().Instance.ValueChanged.InvokeAsync(_url));
+        await Button(check, CommonResources.CheckCloudConnection).ClickAsync(new MouseEventArgs());
+        return check;
+    }
+
+    private static RadzenButton AddButton(IRenderedComponent<CloudNewControl> component)
+        => component.FindComponents<RadzenButton>().Single(b => b.Instance.Text == CommonResources.AddCloudConnection).Instance;
+
     private static AngleSharp.Dom.IElement Button(IRenderedComponent<CloudNewControl> component, string text)
         => component.FindComponents<RadzenButton>().Single(b => b.Instance.Text == text).Find("button");
+
+    /// <summary>
+    /// The stand-in, answering with the health and privacy policy the test sets.
+    /// </summary>
+    private sealed class CheckedCloud : ICloudSupport
+    {
+        private readonly CloudSupport _cloud = new(new HttpClient(), NullLogger<CloudSupport>.Instance);
+
+        public bool Healthy { get; set; } = true;
+        public string? PrivacyPolicy { get; init; }
+
+        public Task<ErrorOr<Success>> CheckLicense(string url, string user, string password, string name, string id, HttpClient? httpClient = null)
+            => _cloud.CheckLicense(url, user, password, name, id, httpClient);
+
+        public async Task<ErrorOr<CloudHealthResponse>> CheckHealth(string url, HttpClient? httpClient = null)
+        {
+            var health = await _cloud.CheckHealth(url, httpClient);
+            return health.IsError ? health : health.Value with { IsHealthy = Healthy };
+        }
+
+        public async Task<ErrorOr<string>> GetLegal(string url, HttpClient? httpClient = null)
+            => PrivacyPolicy is null ? await _cloud.GetLegal(url, httpClient) : PrivacyPolicy;
+
+        public Task<ErrorOr<Success>> CheckNotification(string url, string user, string password, HttpClient? httpClient = null)
+            => _cloud.CheckNotification(url, user, password, httpClient);
+        public Task<ErrorOr<CloudDeviceInfoResponse>> GetDeviceInfo(string url, string user, string password, HttpClient? httpClient = null)
+            => _cloud.GetDeviceInfo(url, user, password, httpClient);
+        public Task<ErrorOr<string>> GetHotline(string url, HttpClient? httpClient = null) => _cloud.GetHotline(url, httpClient);
+        public Task<ErrorOr<Success>> ReportUsage(string url, string guid, string name) => _cloud.ReportUsage(url, guid, name);
+    }
 }

@@ -136,8 +136,9 @@ public class CloudNewControl : ComponentBase
         builder.AddAttribute(46, "class", "col-sm-7");
         builder.OpenElement(47, "a");
         // The privacy-policy URL comes from the legal check. It stays empty until a check gets
-        // that far.
-        builder.AddAttribute(48, "href", (MarkupString)_selectedCloud.PrivacyPolicy);
+        // that far. Only an absolute http or https URL becomes the link target.
+        builder.AddAttribute(48, "href", Uri.TryCreate(_selectedCloud.PrivacyPolicy, UriKind.Absolute, out var privacyPolicy)
+            && (privacyPolicy.Scheme == Uri.UriSchemeHttp || privacyPolicy.Scheme == Uri.UriSchemeHttps) ? _selectedCloud.PrivacyPolicy : null);
         builder.AddAttribute(49, "target", "_blank");
         builder.OpenElement(50, "strong");
         builder.AddContent(51, _selectedCloud.PrivacyPolicy);
@@ -263,7 +264,13 @@ public class CloudNewControl : ComponentBase
             // form fields, which may have been edited since.
             RuntimeSettings.CloudApis.Add(_newCloud);
             Logger?.LogDebug("-- added");
-            await SaveSettingsAsync();
+            if (!await SaveSettingsAsync())
+            {
+                // Not saved: the cloud is taken out again and the form stays as checked, so Add can
+                // be tried again.
+                RuntimeSettings.CloudApis.Remove(_newCloud);
+                return;
+            }
             Logger?.LogDebug("-- saved");
 
             // The form is replaced with an empty model and Add is disabled. This stops the same
@@ -293,7 +300,7 @@ public class CloudNewControl : ComponentBase
         StateHasChanged();
     }
 
-    private async Task SaveSettingsAsync()
+    private async Task<bool> SaveSettingsAsync()
     {
         Logger?.LogInformation("saving settings");
 
@@ -304,14 +311,17 @@ public class CloudNewControl : ComponentBase
             await JsonWriter<IRuntimeSettings>.WriteToFileCamelCaseAsync(RuntimeSettings!, SystemPlatform!.SettingsFile);
 
             // Culture and log level are re-applied from the saved settings after writing. If an
-            // exception occurs it is logged and swallowed, and AddCloudAsync carries on as if the
-            // save had worked.
+            // exception occurs it is logged and shown as the result, and AddCloudAsync stops.
             CultureExtension.UpdateCulture(RuntimeSettings.Language);
             NLogLoggerExtension.UpdateLogLevel(NLogLoggerExtension.FromString(RuntimeSettings.LogLevel));
+            return true;
         }
         catch (System.Exception exc)
         {
             Logger?.LogError("{Message}", exc.Message);
+            _cloudResultClass = CssColors.Danger;
+            _cloudValidationResult = exc.Message;
+            return false;
         }
     }
 
@@ -399,11 +409,11 @@ public class CloudNewControl : ComponentBase
         // This clears any result from a previous run, so an edited form cannot be saved with stale
         // data from an earlier successful check.
         _newCloud = null;
-        // Progress units per step. In non-create mode there are 25: health 1+24, hotline 25, legal
-        // 25, licence 25, then 25 after the mode block, which comes to 125 before the value is set
+        // Progress units per step. In non-create mode there are 20: health 1+19, hotline 20, legal
+        // 20, licence 20, then 20 after the mode block, which comes to 100 before the value is set
         // to 100 at the end. In create mode there are 14: 1+13, then hotline, legal, licence,
         // device info and the post-block step at 14 each, which comes to 84 before the final 100.
-        double step = 25;
+        double step = 20;
 
         // reset
         SetCloudValidationResult(CloudState.Initial);
@@ -457,8 +467,7 @@ public class CloudNewControl : ComponentBase
             step = 14; // starting checks calling dedicated services
         }
 
-        // If the endpoint answers but reports unhealthy, no early return happens here. Name,
-        // version and state stay as before, and the later checks still run.
+        // If the endpoint answers but reports unhealthy, the check stops here, as on no answer.
         if (response.Value.IsHealthy)
         {
             // The initial +1 made the bar visible and disabled the check button, because both key
@@ -479,6 +488,13 @@ public class CloudNewControl : ComponentBase
                 SetCloudValidationResult(_selectedCloud.State);
                 return _selectedCloud.State;
             }
+        }
+        else
+        {
+            _cloudCheckProgress = 0;
+            _selectedCloud.State = CloudState.CloudEndpointNotHealthy;
+            SetCloudValidationResult(_selectedCloud.State);
+            return _selectedCloud.State;
         }
 
         //hotline
