@@ -65,17 +65,28 @@ public sealed class LoginAndHelpTests : IDisposable
     }
 
     [Fact]
-    public async Task SupportDownload_ZipsTheLogFiles()
+    public async Task SupportDownload_ZipsTheLogFiles_AndLeavesNoTemporaryZip()
     {
         var platform = new TestPlatform();
         await File.WriteAllTextAsync(Path.Combine(platform.LogDirectory, "brimerio.log"), "first");
         await File.WriteAllTextAsync(Path.Combine(platform.LogDirectory, "brimerio-1.log"), "second");
         _ui.Services.AddSingleton<ISystemPlatform>(platform);
         _ui.AddAuthorization().SetAuthorized("admin");
+        var temp = Directory.CreateDirectory(Path.Combine(_dir, "tmp")).FullName;
+        var tmpDir = Environment.GetEnvironmentVariable("TMPDIR");
 
         var support = _ui.Render<HelpSupportControl>(p => p.AddCascadingValue<HttpContext>(_http));
-        await support.Find("form").SubmitAsync(EventArgs.Empty);
+        Environment.SetEnvironmentVariable("TMPDIR", temp); // where the download makes its zip
+        try
+        {
+            await support.Find("form").SubmitAsync(EventArgs.Empty);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("TMPDIR", tmpDir);
+        }
 
+        Assert.Empty(Directory.GetFiles(temp));
         Assert.StartsWith("attachment; filename=brimerio-logs-", _http.Response.Headers.ContentDisposition.ToString());
         _http.Response.Body.Position = 0;
         using var zip = new ZipArchive(_http.Response.Body);

@@ -65,9 +65,9 @@ public class HelpSupportControl : ComponentBase
             response.ContentType = "application/octet-stream";
             response.Headers.ContentDisposition = $"attachment; filename={name}";
 
-            // Opens the temporary zip made by GetZippedLogs. It is only read here and never
-            // deleted.
-            await using var stream = new FileStream(zip, FileMode.Open);
+            // Opens the temporary zip made by GetZippedLogs. It is only read here and deleted when
+            // the stream closes.
+            await using var stream = new FileStream(zip, FileMode.Open, FileAccess.Read, FileShare.Read, 4096, FileOptions.DeleteOnClose);
             await stream.CopyToAsync(response.Body);
         }
         else
@@ -101,12 +101,20 @@ public class HelpSupportControl : ComponentBase
         using var zip = new ZipFile();
         foreach (var file in files)
         {
-            // Files that are locked or missing make AddFile or Save throw. Nothing here catches
-            // that, so it escapes to the form handler.
+            // Files that are locked or missing make AddFile or Save throw. That escapes to the
+            // form handler; a failed Save deletes the temporary file first.
             zip.AddFile(file, "logs");
         }
 
-        zip.Save(zipped);
+        try
+        {
+            zip.Save(zipped);
+        }
+        catch
+        {
+            File.Delete(zipped);
+            throw;
+        }
 
         return zipped;
     }
