@@ -137,10 +137,10 @@ public class SettingsSslControl : ComponentBase
         catch (Exception e)
         {
             // After the ConfigureAwait(false) above this may run off the renderer's context, so the
-            // upload is cleared through InvokeAsync, as on success.
+            // upload is cleared and the error is set through InvokeAsync, as on success.
             await this.InvokeAsync(this._upload.ClearFiles);
             this.Logger?.LogError("Infrastructure.OnPostUploadCertAsync failed: {e}", e);
-            this._error = e.Message;
+            await this.InvokeAsync(() => this._error = e.Message);
         }
     }
 
