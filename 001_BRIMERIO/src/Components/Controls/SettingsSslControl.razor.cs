@@ -112,15 +112,15 @@ public partial class SettingsSslControl
                 return 0;
             }
 
-            var val = Controller.Certificates.FindIndex(c => c == sslConfig);
+            var val = Certificates.FindIndex(c => c == sslConfig);
             return val < 0 ? 0 : val;
         }
         set
         {
-            // The value indexes the sorted view, not the controller list; the index is mapped back
-            // to the controller's order before comparing.
+            // The value indexes the sorted view, not the controller list; the getter reports its
+            // index in that view too, so the item is looked up there before comparing.
             var item = _certificatesView[value];
-            var val = Controller.Certificates.FindIndex(c => c == item);
+            var val = _certificatesView.FindIndex(c => c == item);
             if (val == SelectedCertificate)
             {
                 return;
@@ -267,8 +267,8 @@ public partial class SettingsSslControl
 		InvokeAsync(async () =>
 		{
 			StateHasChanged();
-			// The parent callback runs off the render thread after the rerender is queued.
-			await Task.Run(() => FinishGetSslSetting.InvokeAsync(Service));
+			// The parent callback runs on the render thread after the rerender is queued.
+			await FinishGetSslSetting.InvokeAsync(Service);
 		});
 	}
 

@@ -9,8 +9,11 @@ using BRIMERIO.Presenters;
 
 namespace BRIMERIO.Components.Controls;
 
-public partial class SettingsSwaggerControl
+public partial class SettingsSwaggerControl : IDisposable
 {
+	private Action? _detach;
+
+	public void Dispose() => _detach?.Invoke();
 }
 
 public partial class SettingsSwaggerControl
@@ -46,7 +49,7 @@ public partial class SettingsSwaggerControl
 	    if(firstRender)
 	    {
 		    // The local handlers capture this instance; they are attached after the first render
-		    // and never detached.
+		    // and detached at Dispose.
 		    void ControllerUpdateTabAsync(object? sender, EventArgs e)
 		    {
 			    StateHasChanged();
@@ -73,6 +76,12 @@ public partial class SettingsSwaggerControl
 						Controller.ServiceSetUpSettingsSwaggerSettingsRequested += ControllerSwaggerRequested;
 						break;
 				}
+				_detach = () =>
+				{
+					Controller.WaitSaveSettings -= ControllerUpdateTabAsync;
+					Controller.RestApiSettingsSwaggerSettingsRequested -= ControllerSwaggerRequested;
+					Controller.ServiceSetUpSettingsSwaggerSettingsRequested -= ControllerSwaggerRequested;
+				};
 				
 				// The controller's Service selects the initial values, while the property getters
 				// use the Service parameter.
