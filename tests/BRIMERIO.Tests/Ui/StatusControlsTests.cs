@@ -61,11 +61,9 @@ public class StatusControlsTests
     public async Task LoginGrids_ShowRowsUpdatedInPlace_WhenTheEventComesFromAnotherThread()
     {
         using var ui = UiContext.Create();
-        var (dms, equipment, events) = AddLoginStores(ui);
+        var (dms, equipment, events) = await AddLoginStoresAsync(ui);
         try
         {
-            await dms.DmsLoginRepository.CreateAsync(new LoginModel { Id = "DMS01WKSTAT_001", IPAddress = "127.0.0.1" });
-            await equipment.EquipmentLoginRepository.CreateAsync(new LoginModel { Id = "EQU01WKSTAT_002", IPAddress = "127.0.0.1" });
             var dmsGrid = ui.Render<StatusDmsControl>();
             var equipmentGrid = ui.Render<StatusEquipmentControl>();
 
@@ -87,11 +85,9 @@ public class StatusControlsTests
     public async Task LoginGrids_KeepTheirRows_WhenTheReloadOnALoginEventFails()
     {
         using var ui = UiContext.Create();
-        var (dms, equipment, events) = AddLoginStores(ui);
+        var (dms, equipment, events) = await AddLoginStoresAsync(ui);
         try
         {
-            await dms.DmsLoginRepository.CreateAsync(new LoginModel { Id = "DMS01WKSTAT_001", IPAddress = "127.0.0.1" });
-            await equipment.EquipmentLoginRepository.CreateAsync(new LoginModel { Id = "EQU01WKSTAT_002", IPAddress = "127.0.0.1" });
             var dmsGrid = ui.Render<StatusDmsControl>();
             var equipmentGrid = ui.Render<StatusEquipmentControl>();
 
@@ -117,13 +113,17 @@ public class StatusControlsTests
         }
     }
 
-    private static (IDmsRepository, IEquipmentRepository, IEventAggregator) AddLoginStores(BunitContext ui)
+    /// <summary>The login stores, each holding one client's login.</summary>
+    private static async Task<(IDmsRepository, IEquipmentRepository, IEventAggregator)> AddLoginStoresAsync(BunitContext ui)
     {
         ui.Services.AddSingleton<ISystemPlatform>(new TestPlatform());
         ui.Services.AddSingleton<IEventAggregator, EventAggregator>();
         ui.Services.AddLiteDbDmsRepository().AddLiteDbEquipmentRepository().AddApplicationServices();
-        return (ui.Services.GetRequiredService<IDmsRepository>(), ui.Services.GetRequiredService<IEquipmentRepository>(),
-            ui.Services.GetRequiredService<IEventAggregator>());
+        var dms = ui.Services.GetRequiredService<IDmsRepository>();
+        var equipment = ui.Services.GetRequiredService<IEquipmentRepository>();
+        await dms.DmsLoginRepository.CreateAsync(new LoginModel { Id = "DMS01WKSTAT_001", IPAddress = "127.0.0.1" });
+        await equipment.EquipmentLoginRepository.CreateAsync(new LoginModel { Id = "EQU01WKSTAT_002", IPAddress = "127.0.0.1" });
+        return (dms, equipment, ui.Services.GetRequiredService<IEventAggregator>());
     }
 
     /// <summary>
